@@ -1,0 +1,330 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Net.Http.Headers;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using WELSAREX.Dal.SelfHosted.Repositories.Interfaces;
+using WELSAREX.Web.SelfHosted.Helpers;
+using System.Web;
+using System.Threading.Tasks;
+using WELSAREX.Dal.SelfHosted.Helpers;
+using WELSAREX.Models.SelfHosted;
+using Path=System.IO.Path;
+using ElectronSharp.API;
+using WELSAREX.Web.SelfHosted.Services;
+using ElectronSharp.API.Entities;
+using System.Collections.Generic;
+using System.IO.Compression;
+using System.Text;
+
+namespace WELSAREX.Web.SelfHosted.Api
+{
+    public class FilesController : Controller
+    {
+        private readonly IKimFilesRepository _kimFilesRepository;
+        private readonly IKimTemplateRepository _kimTemplateRepository;
+        private readonly List<string> InlineMimeTypes = new List<string> { "application/pdf", "image/jpeg", "image/png", "audio/ogg" };
+
+        public FilesController(IKimFilesRepository kimFilesRepository, IKimTemplateRepository kimTemplateRepository)
+        {
+            _kimFilesRepository = kimFilesRepository;
+            _kimTemplateRepository = kimTemplateRepository;
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/{id:int}")]
+        public IActionResult GetFile(int id)
+        {
+            var file = _kimFilesRepository.GetFile(id);
+            if (file == null)
+            {
+                return new NotFoundResult();
+            }
+
+            return GetFileResult(file.Data, file.Name, file.MimeType);
+        }
+
+        private FileContentResult GetFileResult(byte[] content, string fileName, string mimeType = "application/octet-stream")
+        {
+            var bytesSize = content.Length;
+            var endBytes = bytesSize - 1;
+            var requestInfo = HttpContext.Request.GetTypedHeaders();
+            var rangeHeader = requestInfo.Range;
+            ContentRangeHeaderValue contentRange;
+            var isPartial = false;
+
+            //not full content from 0 to end
+            if (rangeHeader != null)
+            {
+                var byteRange = rangeHeader.Ranges.Single();
+                var startBytes = byteRange.From ?? 0;
+                var toByte = (startBytes == 0 && !byteRange.To.HasValue) ? bytesSize / 2 : byteRange.To ?? endBytes;
+                var endBytes2 = toByte;
+
+                var returnBytes = new byte[endBytes2 - startBytes + 1];
+                if (startBytes > 0 || endBytes2 < endBytes)
+                {
+                    Array.Copy(content, byteRange.From ?? 0, returnBytes, 0, returnBytes.Length);
+                    content = returnBytes;
+                    isPartial = true;
+                }
+
+                contentRange = new ContentRangeHeaderValue(startBytes, endBytes2, bytesSize);
+            }
+            else
+            {
+                contentRange = new ContentRangeHeaderValue(0, endBytes, bytesSize);
+            }
+
+            // Determine response status code
+            Response.StatusCode = (isPartial) ? StatusCodes.Status206PartialContent : StatusCodes.Status200OK;
+
+            var mediaType = new MediaTypeHeaderValue(mimeType);
+            var contentDisposition = new ContentDispositionHeaderValue(GetFileContentDisposition(mimeType))
+            {
+                FileName = HttpUtility.UrlEncode(fileName, System.Text.Encoding.UTF8),
+                FileNameStar = fileName
+            };
+
+            Response.Headers[HeaderNames.ContentDisposition] = contentDisposition.ToString();
+            Response.Headers[HeaderNames.ContentRange] = contentRange.ToString();
+
+            return new FileContentResult(content, mediaType);
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/{idExt}/ext")]
+        public async Task<IActionResult> GetByFileExtension(string idExt)
+        {
+            var id = Convert.ToInt32(Path.GetFileNameWithoutExtension(idExt));
+
+            return GetFile(id);
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/{idExt}/download")]
+        public async Task<IActionResult> DownloadByFileExtension(string idExt)
+        {
+            var id = Convert.ToInt32(Path.GetFileNameWithoutExtension(idExt));
+            var file = _kimFilesRepository.GetFile(id);
+            if (file == null)
+            {
+                return new NotFoundResult();
+            }
+            BrowserWindow window = Electron.WindowManager.BrowserWindows.Last();
+            var windowsTitle = "Сохранить файл";
+            var savePath = Electron.Dialog.ShowSaveDialogAsync(window, new SaveDialogOptions
+            {
+                Title = windowsTitle,
+                DefaultPath = file.Name,
+                ButtonLabel = "Сохранить",
+                Properties = new[] { SaveDialogProperty.ShowOverwriteConfirmation }
+            });
+            ResourceHelper.UseWindowHelper(windowsTitle);
+            var result = await savePath;
+
+            var sendTo = result;
+            if (string.IsNullOrEmpty(sendTo))
+            {
+                return Ok();
+            }
+            var path = Path.GetDirectoryName(sendTo);
+            global::System.IO.File.WriteAllBytes(sendTo, file.Data);
+
+            await Electron.Shell.OpenPathAsync(path);
+            return Ok();
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/{idExt}/{fileName}/ext")]
+        public async Task<IActionResult> GetByFileExtension(string idExt, string fileName)
+        {
+            var id = Convert.ToInt32(Path.GetFileNameWithoutExtension(idExt));
+            BrowserWindow window = Electron.WindowManager.BrowserWindows.Last();
+            var windowsTitle = "Выберите папку для сохранения";
+            var savePath = Electron.Dialog.ShowOpenDialogAsync(window, new OpenDialogOptions
+            {
+                Title = windowsTitle,
+                ButtonLabel = "Сохранить",
+                Properties = new[] { OpenDialogProperty.OpenDirectory }
+            });
+            ResourceHelper.UseWindowHelper(windowsTitle);
+            var result = await savePath;
+            Console.WriteLine(result.Length);
+            if (result.Length == 0)
+            {
+                return Ok();
+            }
+            var path = Path.Combine(result[0], $"Сохраненные файлы {DateTime.Now:MMdd HHmmss}");
+            Directory.CreateDirectory(path);
+            var file = _kimFilesRepository.GetFile(id);
+            if (file == null)
+            {
+                return new NotFoundResult();
+            }
+            var result2 = GetFileResult(file.Data, file.Name, file.MimeType);
+            var sendTo = Path.Combine(path, Path.GetFileName(fileName) + ".zip");
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
+            global::System.IO.File.WriteAllBytes(sendTo, file.Data);
+            ZipFile.ExtractToDirectory(sendTo, path, Encoding.GetEncoding(System.Globalization.CultureInfo.CurrentCulture.TextInfo.OEMCodePage));
+            System.IO.File.Delete(sendTo);
+
+            await Electron.Shell.OpenPathAsync(path);
+            return Ok();
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("kim/api/files/{idExt}/ext")]
+        public IActionResult GetByFileExtensionKim(string idExt)
+        {
+            var id = Convert.ToInt32(Path.GetFileNameWithoutExtension(idExt));
+
+            return GetFile(id);
+        }
+     
+        private string GetFileContentDisposition(string mime)
+        {
+            if (InlineMimeTypes.Contains(mime))
+            {
+                return "inline";
+            }
+
+            return "attachment";
+        }
+
+        //========== ГОРЯЧЕЕ ==========
+
+        [HttpPost]
+        [DisableRequestSizeLimit]
+        [Route("api/files/upload/{TypeId:int}")]
+        public string UploadFiles(int? TypeId = -1)
+        {
+            var files = HttpContext.Request.Form.Files;
+            int retId = 0;
+
+            try
+            {
+                if (files.Count > 0)
+                {
+                    var file = files[0];
+                    string fileName = Path.GetFileName(file.FileName);
+                    if (HttpContext.Request.Form.Keys.Contains("filename"))
+                    {
+                        fileName = Convert.ToString(HttpContext.Request.Form["filename"]);
+                    }
+                    retId = _kimFilesRepository.SaveFile(null, fileName, (int)file.Length, file.ContentType, file.OpenReadStream(), TypeId);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return retId.ToString();
+        }
+
+        [HttpPost]
+        [Route("api/files/upload_url")]
+        public string UploadFilesUrl()
+        {
+            var files = HttpContext.Request.Form.Files;
+            int retId = 0;
+            try
+            {
+                if (files.Count > 0)
+                {
+                    var file = files[0];
+                    retId = _kimFilesRepository.SaveFile(null, file.FileName, (int)file.Length, file.ContentType, file.OpenReadStream(), -1);
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return $"{{location:'/api/files/{retId}'}}";
+        }
+
+        [HttpGet]
+        [Route("api/files/byhtmltextid/{id:int}")]
+        public IEnumerable<KimFile> GetFileInfoByHtmlTextId(int id)
+        {
+            try
+            {
+                IEnumerable<KimFile> retVal = _kimFilesRepository.GetFileInfoByHtmlTextId(id);
+                Response.StatusCode = 200;
+                return retVal;
+            }
+            catch (Exception)
+            {
+                Response.StatusCode = 400;
+
+                return null;
+            }
+        }
+
+        [HttpDelete]
+        [Route("api/files/delete/{id:int}")]
+        public HttpResponseMessage DeleteFile(int id)
+        {
+            try
+            {
+                _kimFilesRepository.DeleteFile(id);
+
+                return new HttpResponseMessage(HttpStatusCode.OK);
+            }
+            catch (Exception ex)
+            {
+                return new HttpResponseMessage(HttpStatusCode.OK) { ReasonPhrase = ex.Message };
+            }
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/text/{id:int}")]
+        public HttpResponseMessage GetTextFile(int id)
+        {
+            var html = _kimTemplateRepository.GetHtml(id);
+            if (html == null)
+            {
+                return new HttpResponseMessage(HttpStatusCode.NotFound);
+            }
+
+            var path = "https://content.example";
+            //Пока решение такое. В тексте остались адреса IP/localhost и тег <img не поддерживает div перед src. FileController не парсит адреса API/Files.
+            html = html.Replace("src=\"/Scripts/tinymce/plugins/tiny_mce_wiris/integration/showimage.aspx", string.Format("src=\"{0}/Scripts/tinymce/plugins/tiny_mce_wiris/integration/showimage.aspx", path));
+
+            var _bytefile = System.Text.Encoding.UTF8.GetBytes(html);
+
+            var result = new HttpResponseMessage(HttpStatusCode.OK)
+            {
+                Content = new ByteArrayContent(_bytefile)
+            };
+            result.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
+            result.Content.Headers.Add("Content-Disposition", "attachment; filename*=UTF-8\'\'" + $"text{id}.txt");
+            return result;
+        }
+
+        [AllowAnonymous]
+        [HttpGet]
+        [Route("api/files/testaudio")]
+        public IActionResult TestAudioFile()
+        {
+            var filename = "koge_piano_mono2.ogg";
+            var file = ResourceHelper.GetFile(filename);
+            MemoryHelper.TrimUnmanagedMemory();
+
+            return GetFileResult(file, filename, "audio/ogg");
+        }
+    }
+}

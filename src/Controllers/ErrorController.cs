@@ -1,0 +1,15 @@
+using Microsoft.AspNetCore.Mvc;
+
+namespace WELSAREX.Web.SelfHosted.Controllers
+{
+    /// <summary>
+    /// Always renders the shared Error view.
+    /// </summary>
+    public class ErrorController : Controller
+    {
+        public ActionResult Index()
+        {
+            return View("Error");
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace WELSAREX.Web.SelfHosted.Models
+{
+    public class LoginModel
+    {
+        [Required]
+        [Display(Name = "Имя пользователя")]
+        public string UserName { get; set; }
+
+        [Required]
+        [DataType(DataType.Password)]
+        [Display(Name = "Пароль")]
+        public string Password { get; set; }
+
+        [Display(Name = "Запомнить меня")]
+        public bool RememberMe { get; set; } = true;
+        
+        public bool Visible { get; set; }
+    }
+}
