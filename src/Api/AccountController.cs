@@ -12,6 +12,7 @@ using WELSAREX.Web.SelfHosted.Services;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using WELSAREX.Web.SelfHosted.Helpers.CacheService;
+using WELSAREX.Web.SelfHosted.Models;
 
 namespace WELSAREX.Web.SelfHosted.Api
 {

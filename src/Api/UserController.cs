@@ -1,6 +1,5 @@
 using System;
 using Microsoft.AspNetCore.Mvc;
-using WELSAREX.Dal.SelfHosted.Context;
 using WELSAREX.Models.SelfHosted;
 using WELSAREX.Web.SelfHosted.Helpers.CacheService;
 

@@ -7,6 +7,7 @@ namespace WELSAREX.Web.SelfHosted.Controllers
     /// </summary>
     public class ErrorController : Controller
     {
+        [Route("Home/Error")]
         public ActionResult Index()
         {
             return View("Error");

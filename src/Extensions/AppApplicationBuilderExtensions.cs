@@ -17,7 +17,7 @@ namespace WELSAREX.Web.SelfHosted.Extensions
         /// <param name="app">Сборщик приложения.</param>
         /// <param name="env">Окружение выполнения.</param>
         /// <returns></returns>
-        public static IApplicationBuilder UseAppErrorHandling(this IApplicationBuilder app, IHostingEnvironment env)
+        public static IApplicationBuilder UseAppErrorHandling(this IApplicationBuilder app, Microsoft.AspNetCore.Hosting.IHostingEnvironment env)
         {
             // обработка исключений
             if (env.IsDevelopment())

@@ -17,5 +17,10 @@ namespace WELSAREX.Web.SelfHosted.Models
         public bool RememberMe { get; set; } = true;
         
         public bool Visible { get; set; }
+
+        /// <summary>
+        /// "techspec" when a technical specialist signs in
+        /// </summary>
+        public string ClientId { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 using System.ComponentModel.DataAnnotations;
-using System.Web.Mvc;
+using Microsoft.AspNetCore.Mvc;
 
 namespace WELSAREX.Web.SelfHosted.Models
 {

@@ -1,0 +1,8 @@
+namespace WELSAREX.Dal.SelfHosted.Models.ExamResults;
+
+/// <summary>
+/// Характеристика результата работы
+/// </summary>
+public class Characteristics
+{
+}

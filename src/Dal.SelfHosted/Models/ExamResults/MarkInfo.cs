@@ -1,0 +1,8 @@
+namespace WELSAREX.Dal.SelfHosted.Models.ExamResults;
+
+/// <summary>
+/// Оценка работы
+/// </summary>
+public class MarkInfo
+{
+}

@@ -1,0 +1,13 @@
+namespace WELSAREX.Dal.SelfHosted.Models;
+
+/// <summary>
+/// Задание работы в списке результатов
+/// </summary>
+public class TaskItemDto
+{
+    public string QuestionText { get; set; }
+    public int? NumberInGroup { get; set; }
+    public int HasAnswer { get; set; }
+    public int IsVoice { get; set; }
+    public int? TaskGroupId { get; set; }
+}

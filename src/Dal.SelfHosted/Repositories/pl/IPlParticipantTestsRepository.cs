@@ -1,0 +1,9 @@
+namespace WELSAREX.Dal.SelfHosted.Repositories.pl;
+
+/// <summary>
+/// Тестирования участников
+/// </summary>
+public interface IPlParticipantTestsRepository
+{
+    object Get(int id);
+}

@@ -1,0 +1,8 @@
+namespace WELSAREX.Models.SelfHosted;
+
+/// <summary>
+/// Настройки теста
+/// </summary>
+public class MainTestSettings
+{
+}

@@ -1,0 +1,6 @@
+namespace WELSAREX.Models.SelfHosted;
+
+public class NewExamWorkParam
+{
+    public int VariantId { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace WELSAREX.Web.SelfHosted.Services
+{
+    public class ResultExtractor : IResultExtractor
+    {
+        public byte[] GetResultData(int examWorkId)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}
