@@ -138,6 +138,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             var p =_examTestRepository.GetParticipantInfo();
             _memoryCacheService.SetParticipantTestId(p.ParticipantTestId);
             _memoryCacheService.SetParticipantId(p.ParticipantId);
+            _memoryCacheService.SetParallelId(p.ParallelId);
             _memoryCacheService.SetLogin(p.Login);
             var selectVariant = _examTestRepository.ResolveVariant(p.Login, SubjectTestId);
             if (selectVariant.ExamWorkId != null)

@@ -292,12 +292,12 @@ namespace WELSAREX.Web.SelfHosted.Api
         [AllowAnonymous]
         [HttpGet]
         [Route("api/files/text/{id:int}")]
-        public HttpResponseMessage GetTextFile(int id)
+        public IActionResult GetTextFile(int id)
         {
             var html = _kimTemplateRepository.GetHtml(id);
             if (html == null)
             {
-                return new HttpResponseMessage(HttpStatusCode.NotFound);
+                return NotFound();
             }
 
             var path = "https://content.example";
@@ -306,13 +306,8 @@ namespace WELSAREX.Web.SelfHosted.Api
 
             var _bytefile = System.Text.Encoding.UTF8.GetBytes(html);
 
-            var result = new HttpResponseMessage(HttpStatusCode.OK)
-            {
-                Content = new ByteArrayContent(_bytefile)
-            };
-            result.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/octet-stream");
-            result.Content.Headers.Add("Content-Disposition", "attachment; filename*=UTF-8\'\'" + $"text{id}.txt");
-            return result;
+            // ASP.NET Core serialises an HttpResponseMessage as JSON and drops its content, so the text goes out as a file result.
+            return File(_bytefile, "application/octet-stream", $"text{id}.txt");
         }
 
         [AllowAnonymous]

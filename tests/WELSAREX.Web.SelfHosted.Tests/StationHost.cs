@@ -1,7 +1,11 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -51,6 +55,64 @@ public sealed class StationHost : IAsyncDisposable
         {
             BaseAddress = new Uri($"http://127.0.0.1:{port}/")
         };
+    }
+
+    public Task<HttpResponseMessage> UploadAsync(string url, byte[] file, string fileName = "archive.zip")
+    {
+        return Client.PostAsync(url, new MultipartFormDataContent { { new ByteArrayContent(file), "file", fileName } });
+    }
+
+    /// <summary>
+    /// JSON with the property names as written: the station binds them case-sensitively
+    /// </summary>
+    public static StringContent Json(object body) => new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json");
+
+    public Task<HttpResponseMessage> PostJsonAsync(string url, object body) => Client.PostAsync(url, Json(body));
+
+    public Task<HttpResponseMessage> PutJsonAsync(string url, object body) => Client.PutAsync(url, Json(body));
+
+    public async Task<T> GetJsonAsync<T>(string url) => JsonSerializer.Deserialize<T>(await Client.GetStringAsync(url));
+
+    /// <summary>
+    /// The first value of a query on the station's SQLite file
+    /// </summary>
+    public object Sql(string sql)
+    {
+        using var connection = new SqliteConnection("Data Source=" + DbFile);
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = sql;
+        return command.ExecuteScalar();
+    }
+
+    /// <summary>
+    /// Seating and specification imported, the prepared exam given a status (which makes it the active one); its id
+    /// </summary>
+    public async Task<int> PrepareExamAsync(int status = 1)
+    {
+        Assert.Equal(HttpStatusCode.OK, (await UploadAsync("api/import/seating", Archives.Seating(Archives.ExamDate))).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await UploadAsync("api/import/specification?examDate=2026-12-20",
+            Archives.SpecificationArchive(Archives.Specification()))).StatusCode);
+        var examId = Convert.ToInt32(Sql("SELECT max(Id) FROM koge_PPEExams"));
+        await SetStatusAsync(examId, status);
+        return examId;
+    }
+
+    public async Task SetStatusAsync(int examId, int status)
+    {
+        (await PostJsonAsync("api/systemfunctions/updatepreparedexamstatus", new { PreparedExamId = examId, Status = status })).EnsureSuccessStatusCode();
+    }
+
+    /// <summary>
+    /// Seats the participant with this login at the station for the prepared exam; the place id
+    /// </summary>
+    public async Task<int> SeatAsync(int examId, string login)
+    {
+        var placeId = Convert.ToInt32(Sql($@"SELECT p.Id FROM koge_ParticipantsExamPlaces p JOIN pl_ParticipantTests t ON t.Id = p.ParticipantTestID
+            JOIN pl_UserInfo u ON u.Id = t.ParticipantId WHERE p.PPEExamsID = {examId} AND u.Login = '{login}'"));
+        (await PostJsonAsync("api/participantlogin/updatepreparedexamplace",
+            new { preparedExamId = examId, participantExamPlaceId = placeId })).EnsureSuccessStatusCode();
+        return placeId;
     }
 
     public async Task StopAsync()

@@ -14,12 +14,6 @@ namespace WELSAREX.Dal.SelfHosted.Repositories;
 /// </summary>
 public class KogeDataUploadDal
 {
-    /// <summary>
-    /// Подготовленный экзамен, с которым работает станция: тот, чей статус она ставила последним
-    /// </summary>
-    public const string ActivePreparedExamSql =
-        "SELECT Id FROM koge_PPEExams WHERE StatusChanged IS NOT NULL ORDER BY StatusChanged DESC, Id DESC LIMIT 1";
-
     private IDbTransaction _tx;
 
     private IDbConnection Con => _tx.Connection;
@@ -122,10 +116,8 @@ public class KogeDataUploadDal
     /// </summary>
     public KimFile GetKimFileWithoutDataForPreparedExam()
     {
-        return Con.QueryFirstOrDefault<KimFile>($@"
-            SELECT f.Id, f.FileName AS Name, f.MimeType, f.Checksum FROM kim_Files f
-              JOIN koge_ExamFiles ef ON ef.FileID = f.Id AND ef.FileType = 1
-             WHERE ef.ExamID = ({ActivePreparedExamSql})", transaction: _tx);
+        var examId = Con.ExecuteScalar<int?>(ActiveExamSql.PreparedExamId, transaction: _tx);
+        return Con.QueryFirstOrDefault<KimFile>(ActiveExamSql.KimFileWithoutData, new { examId }, _tx);
     }
 
     public void DeleteKogeExamFilesAndKimFilesByExamId(int kimFileId)
@@ -144,7 +136,7 @@ public class KogeDataUploadDal
     public DateTime GetPreparedExamDate()
     {
         return Con.ExecuteScalar<DateTime>($@"
-            SELECT s.Date FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID WHERE e.Id = ({ActivePreparedExamSql})",
+            SELECT s.Date FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID WHERE e.Id = ({ActiveExamSql.PreparedExamId})",
             transaction: _tx);
     }
 

@@ -5,4 +5,6 @@ namespace WELSAREX.Models.SelfHosted.SystemFunctions;
 /// </summary>
 public class CheckSum
 {
+    public int ExamWorkId { get; set; }
+    public string Value { get; set; }
 }

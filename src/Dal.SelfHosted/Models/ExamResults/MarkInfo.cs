@@ -1,8 +1,9 @@
 namespace WELSAREX.Dal.SelfHosted.Models.ExamResults;
 
 /// <summary>
-/// Оценка работы
+/// Наибольший первичный балл варианта; баллы ставят при проверке, не на станции
 /// </summary>
 public class MarkInfo
 {
+    public int MaxMark { get; set; }
 }

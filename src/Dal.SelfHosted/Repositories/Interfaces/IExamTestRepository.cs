@@ -16,12 +16,12 @@ public interface IExamTestRepository
     ActiveExamStartedEntity GetActiveExamStarted();
 
     int? GetSubjecttestByParticipantTest(int participantTestId);
-    object GetTestDescription(int subjectTestId);
+    TestDescription GetTestDescription(int subjectTestId);
     int GetSubjectTestId(int examWorkId);
     bool CheckActivationCode(string activationCode);
     int GetTimeBeforeExamWorkByParticipantTestId(int participantTestId);
     SelectVariant ResolveVariant(string login, int subjectTestId);
-    object GetTaskTextHtmlByVariant(int variantId);
+    List<TaskTextHtml> GetTaskTextHtmlByVariant(int variantId);
     int? NewExamWork(string login, int participantId, int participantTestId, int variantId, int duration);
     void SetExamToFinishedByEndOfPassedTime(int examWorkId);
     ExamWork LoadExamWork(int participantId, int examWorkId, int parallelId);

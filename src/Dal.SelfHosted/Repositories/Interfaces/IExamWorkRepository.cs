@@ -9,7 +9,7 @@ public interface IExamWorkRepository
 {
     IEnumerable<Blank> GetBlanks(int examWorkId);
     DateTime? GetTimeTill(int examWorkId);
-    object GetRemainingTime(int examWorkId);
+    int? GetRemainingTime(int examWorkId);
     string GetComplectName(int examWorkId);
     bool GetBlanksConfirmed(int examWorkId);
     bool GetNoLabComplectConfirmed(int examWorkId);

@@ -1,3 +1,5 @@
+using WELSAREX.Dal.SelfHosted.Models.KogeDto;
+
 namespace WELSAREX.Dal.SelfHosted.Repositories.pl;
 
 /// <summary>
@@ -5,5 +7,5 @@ namespace WELSAREX.Dal.SelfHosted.Repositories.pl;
 /// </summary>
 public interface IPlParticipantTestsRepository
 {
-    object Get(int id);
+    pl_ParticipantTests Get(int id);
 }
