@@ -115,6 +115,29 @@ public sealed class StationHost : IAsyncDisposable
         return placeId;
     }
 
+    /// <summary>
+    /// The participant with this login seated, the variant resolved and a new exam work created (then resolved again, as
+    /// creating the work clears the cache); the work's id
+    /// </summary>
+    public async Task<int> StartWorkAsync(int examId, string login)
+    {
+        await SeatAsync(examId, login);
+        var subjectTestId = await Client.GetStringAsync($"api/participantlogin/getsubjecttestid/{examId}");
+        var variant = await GetJsonAsync<JsonElement>($"api/exam/test/variant/resolve/{subjectTestId}");
+        var response = await PostJsonAsync("api/exam/test/examwork/new", new { VariantId = variant.GetProperty("VariantId").GetInt32() });
+        var examWorkId = int.Parse(await response.Content.ReadAsStringAsync());
+        await Client.GetStringAsync($"api/exam/test/variant/resolve/{subjectTestId}");
+        return examWorkId;
+    }
+
+    public Task<HttpResponseMessage> LoginAsync(string userName, string password, string clientId = null)
+    {
+        return Client.PostAsync("api/Account/login", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["UserName"] = userName, ["Password"] = password, ["ClientId"] = clientId
+        }));
+    }
+
     public async Task StopAsync()
     {
         Client.Dispose();

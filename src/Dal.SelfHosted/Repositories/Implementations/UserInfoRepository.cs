@@ -281,12 +281,15 @@ public class UserInfoRepository : IUserInfoRepository
     }
 
     /// <summary>
-    /// Отмечает неявку и закрывает работу участника (статус 12), создавая её, если работы ещё нет; возвращает Id работы
+    /// Отмечает неявку и закрывает работу участника на месте экзамена (статус 12), создавая её, если работы ещё нет;
+    /// возвращает Id работы
     /// </summary>
     public int CloseExamByAbsenceOfParticipant(int preparedExamId)
     {
         CloseExamByAbsenceOfParticipantPre(preparedExamId);
-        var examWorkId = GetExamWorkIdByPreparedExamId(preparedExamId);
+        var examWorkId = _db.QueryFirstOrDefault<int>($@"
+            SELECT w.Id FROM {Seat} JOIN ExamWorks w ON w.PreparedExamId = e.Id AND w.ParticipantTestId = t.Id
+             WHERE e.Id = @preparedExamId ORDER BY w.Id DESC LIMIT 1", new { preparedExamId });
         if (examWorkId > 0)
         {
             _db.Execute("UPDATE ExamWorks SET Status = 12, Finished = @now WHERE Id = @examWorkId", new { examWorkId, now = DateTime.UtcNow });
