@@ -20,6 +20,7 @@ public sealed class StationHost : IAsyncDisposable
     public string Folder { get; }
     public string DbFile => Path.Combine(Folder, "koge.db");
     public HttpClient Client { get; private set; }
+    public IServiceProvider Services => _host.Services;
     private IHost _host;
 
     public StationHost(string folder = null)
