@@ -86,8 +86,8 @@ public static class Archives
     }
 
     /// <summary>
-    /// Template 100 holds task 101 (links to file 500, a zip, and 501, a pdf); variant 1000 has task 2000 (text 101, key 42)
-    /// and the voice task 2001; the test lasts 60 minutes, the audio part adds 10.
+    /// Template 100 holds task 101 (links to file 500, a zip, and 501, a pdf). Variant 1000: tasks 2000 and 2002 in group 7
+    /// (text 101, keys 42 and 7), the voice task 2001 and the file task 2003. The test lasts 60 minutes, the audio part adds 10.
     /// </summary>
     public static SpecificationModel Specification() => new SpecificationModel
     {
@@ -105,8 +105,10 @@ public static class Archives
             new SpecificationModelKim_Files { Id = 500, FileName = "data.zip", MimeType = "application/zip", HtmlTextId = 101 },
             new SpecificationModelKim_Files { Id = 501, FileName = "doc.pdf", MimeType = "application/pdf", HtmlTextId = 101 },
             new SpecificationModelVariant { Id = 1000, Name = "Вариант 1" },
-            new SpecificationModelVariantTask { Id = 2000, VariantId = 1000, Number = 1, HtmlTextId = 101, TaskTypeCode = 1, KeyText = "42", MaxMark = 1 },
+            new SpecificationModelVariantTask { Id = 2000, VariantId = 1000, Number = 1, HtmlTextId = 101, TaskTypeCode = 1, KeyText = "42", MaxMark = 1, TaskGroupId = 7, NumberInGroup = 1 },
             new SpecificationModelVariantTask { Id = 2001, VariantId = 1000, Number = 2, HtmlTextId = 102, TaskTypeCode = 11, IsVoice = true, MaxMark = 2 },
+            new SpecificationModelVariantTask { Id = 2002, VariantId = 1000, Number = 3, HtmlTextId = 101, TaskTypeCode = 1, KeyText = "7", MaxMark = 1, TaskGroupId = 7, NumberInGroup = 2 },
+            new SpecificationModelVariantTask { Id = 2003, VariantId = 1000, Number = 4, HtmlTextId = 102, TaskTypeCode = 2, IsFile = true, MaxMark = 3 },
             new SpecificationModelTestSettings { Duration = 60, AudioDuration = 10, UsesKeyboard = true }
         }
     };

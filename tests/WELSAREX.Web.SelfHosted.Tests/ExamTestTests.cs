@@ -38,7 +38,7 @@ public class ExamTestTests
         await station.PostJsonAsync(E + "createexamdurationrecord", workId);
         var work = await station.GetJsonAsync<JsonElement>($"{E}examwork/{workId}");
         var answers = work.GetProperty("Answers").EnumerateArray().Select(a => a.GetProperty("Id").GetInt32()).ToArray();
-        Assert.Equal(2, answers.Length);
+        Assert.Equal(4, answers.Length);
         Assert.Equal("[5]", work.GetProperty("Warnings").GetRawText());
         Assert.Equal(60, work.GetProperty("TestSettings").GetProperty("Duration").GetInt32());
 

@@ -98,7 +98,7 @@ public class ImportTests
         Assert.Equal(101L, station.Sql("SELECT HtmlTextId FROM kim_Files WHERE Id = 501"));
         Assert.Equal(100L, station.Sql("SELECT ParentId FROM kim_HtmlXmlText WHERE Id = 101"));
         Assert.Equal("2026-12-20", station.Sql("SELECT ExamDate FROM kim_Variants WHERE Id = 1000 AND SubjectCode = 9"));
-        Assert.Equal(2L, station.Sql("SELECT count(*) FROM kim_VariantTasks WHERE VariantId = 1000"));
+        Assert.Equal(4L, station.Sql("SELECT count(*) FROM kim_VariantTasks WHERE VariantId = 1000"));
         Assert.Equal(60L, station.Sql("SELECT Duration FROM main_TestSettings WHERE SubjectCode = 9 AND ExamDate = '2026-12-20'"));
 
         var model = Archives.Specification();

@@ -183,7 +183,7 @@ public class ParticipantLoginTests
         Assert.Equal("false", await station.Client.GetStringAsync($"{S}validateparticipantactivationcode?code=Part2&preparedExamId={examId}"));
 
         await station.Client.PostAsync($"{S}update-voice-part-answers-status?examWorkId={workId}", null);
-        Assert.Equal("0,1", station.Sql($"SELECT group_concat(Status) FROM (SELECT Status FROM ExamWorkAnswers WHERE ExamWorkId = {workId} ORDER BY Id)"));
+        Assert.Equal("0,1,0,0", station.Sql($"SELECT group_concat(Status) FROM (SELECT Status FROM ExamWorkAnswers WHERE ExamWorkId = {workId} ORDER BY Id)"));
         await station.Client.PostAsync($"{S}add-work-time-for-audio?examWorkId={workId}", null);
         Assert.Equal(4200L, station.Sql($"SELECT RemainingSeconds FROM ExamDurations WHERE ExamWorkId = {workId}"));
     }

@@ -256,13 +256,14 @@ public class ExamTestRepository : IExamTestRepository
 
     /// <summary>
     /// Записывает ответ в незавершённую работу участника; Id ответа или null, если такого ответа у него нет.
-    /// Ответ на задание с файлом — Id загруженного файла.
+    /// Ответ на задание с файлом несёт Id загруженного файла в поле FileId.
     /// </summary>
     public int? SaveAnswer(int participantId, MyClass answer)
     {
         return _db.QueryFirstOrDefault<int?>(@"
             UPDATE ExamWorkAnswers SET Answer = @content, Changed = @now,
-                   FileId = CASE WHEN (SELECT IsFile FROM kim_VariantTasks WHERE Id = VariantTaskId) = 1 THEN CAST(@content AS INTEGER) END
+                   FileId = CASE WHEN (SELECT IsFile FROM kim_VariantTasks WHERE Id = VariantTaskId) = 1 AND json_valid(@content)
+                                 THEN json_extract(@content, '$.FileId') END
              WHERE Id = @AnswerId AND ExamWorkId IN (SELECT Id FROM ExamWorks WHERE ParticipantId = @participantId AND Status < 10)
             RETURNING Id",
             new { participantId, answer.AnswerId, content = answer.HtmlText ?? JsonSerializer.Serialize(answer.Answers), now = DateTime.UtcNow });
