@@ -58,9 +58,11 @@ public sealed class StationHost : IAsyncDisposable
         };
     }
 
-    public Task<HttpResponseMessage> UploadAsync(string url, byte[] file, string fileName = "archive.zip")
+    public Task<HttpResponseMessage> UploadAsync(string url, byte[] file, string fileName = "archive.zip", string mimeType = "application/octet-stream")
     {
-        return Client.PostAsync(url, new MultipartFormDataContent { { new ByteArrayContent(file), "file", fileName } });
+        var content = new ByteArrayContent(file);
+        content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue(mimeType);
+        return Client.PostAsync(url, new MultipartFormDataContent { { content, "file", fileName } });
     }
 
     /// <summary>
