@@ -116,8 +116,8 @@ public class KogeDataUploadDal
     /// </summary>
     public KimFile GetKimFileWithoutDataForPreparedExam()
     {
-        var examId = Con.ExecuteScalar<int?>(ActiveExamSql.PreparedExamId, transaction: _tx);
-        return Con.QueryFirstOrDefault<KimFile>(ActiveExamSql.KimFileWithoutData, new { examId }, _tx);
+        var examId = Con.ExecuteScalar<int?>(ExamSql.PreparedExamId, transaction: _tx);
+        return Con.QueryFirstOrDefault<KimFile>(ExamSql.KimFileWithoutData, new { examId }, _tx);
     }
 
     public void DeleteKogeExamFilesAndKimFilesByExamId(int kimFileId)
@@ -136,7 +136,7 @@ public class KogeDataUploadDal
     public DateTime GetPreparedExamDate()
     {
         return Con.ExecuteScalar<DateTime>($@"
-            SELECT s.Date FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID WHERE e.Id = ({ActiveExamSql.PreparedExamId})",
+            SELECT s.Date FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID WHERE e.Id = ({ExamSql.PreparedExamId})",
             transaction: _tx);
     }
 

@@ -20,9 +20,7 @@ public class ExamResultsRepository : IExamResultsRepository
     {
         return _db.QueryFirstOrDefault<ExamInfo>($@"
             SELECT w.Id, w.Status, w.PreparedExamId, d.SubjectTestId, t.KimNumber, e.FirstPartFinished, w.RemovedFromExam
-              FROM ExamWorks w
-              JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-              JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.SubjectTestOfSchedule}
+              FROM {ExamSql.WorkSchedule} {ExamSql.SubjectTestOfSchedule}
               LEFT JOIN pl_ParticipantTests t ON t.Id = w.ParticipantTestId
              WHERE w.Id = @examWorkId", new { examWorkId });
     }

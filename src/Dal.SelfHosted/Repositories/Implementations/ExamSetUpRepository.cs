@@ -27,16 +27,16 @@ public class ExamSetUpRepository : IExamSetUpRepository
               LEFT JOIN main_SubjectExams se ON se.Code = s.SubjectCode
               LEFT JOIN koge_ParticipantsExamPlaces p ON p.Id = e.ParticipantExamPlaceId
               LEFT JOIN koge_Auditoriums a ON a.Id = p.AuditoriumID
-             WHERE e.Id = ({ActiveExamSql.PreparedExamId}) ORDER BY se.Id DESC LIMIT 1");
+             WHERE e.Id = ({ExamSql.PreparedExamId}) ORDER BY se.Id DESC LIMIT 1");
     }
 
     public CurrentPlaceNameDto GetCurrentPlaceNameDto()
     {
         return _db.QueryFirstOrDefault<CurrentPlaceNameDto>($@"
             SELECT a.Name AS AuditoriumName, p.PlaceRowNum, p.PlaceColNum, pp.IsOvz
-              FROM {ActiveExamSql.Seat}
+              FROM {ExamSql.Seat}
               JOIN koge_Auditoriums a ON a.Id = p.AuditoriumID
               LEFT JOIN pl_Participants pp ON pp.Id = u.Id
-             WHERE e.Id = ({ActiveExamSql.PreparedExamId})") ?? new CurrentPlaceNameDto();
+             WHERE e.Id = ({ExamSql.PreparedExamId})") ?? new CurrentPlaceNameDto();
     }
 }

@@ -20,7 +20,7 @@ public class ExamTestRepository : IExamTestRepository
     /// </summary>
     public static readonly string MapListExportPath = Path.Combine(AppContext.BaseDirectory, "export", "maps.json");
 
-    private const string Active = ActiveExamSql.PreparedExamId;
+    private const string Active = ExamSql.PreparedExamId;
 
     private readonly IDatabase _db;
     private readonly ISystemFunctionRepository _systemFunctionRepository;
@@ -35,7 +35,7 @@ public class ExamTestRepository : IExamTestRepository
     {
         return _db.QueryFirstOrDefault<ParticipantInfo>($@"
             SELECT u.Id AS ParticipantId, t.Id AS ParticipantTestId, c.ParallelId, u.Login, pp.IsOvz, e.ExamStarted
-              FROM {ActiveExamSql.Seat}
+              FROM {ExamSql.Seat}
               LEFT JOIN pl_Participants pp ON pp.Id = u.Id
               LEFT JOIN pl_Classes c ON c.Id = pp.ClassId
              WHERE e.Id = ({Active})");
@@ -74,14 +74,14 @@ public class ExamTestRepository : IExamTestRepository
     {
         return _db.QueryFirstOrDefault<ActiveExamStartedEntity>($@"
             SELECT e.ExamStarted, COALESCE(ts.Duration, 0) AS Duration
-              FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+              FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ExamSql.TestSettingsOfSchedule}
              WHERE e.Id = ({Active}) AND e.ExamStarted IS NOT NULL");
     }
 
     public int? GetSubjecttestByParticipantTest(int participantTestId)
     {
         return _db.QueryFirstOrDefault<int?>($@"
-            SELECT d.SubjectTestId FROM pl_ParticipantTests t JOIN sh_ExamShedule s ON s.Id = t.SheduleId {ActiveExamSql.SubjectTestOfSchedule}
+            SELECT d.SubjectTestId FROM pl_ParticipantTests t JOIN sh_ExamShedule s ON s.Id = t.SheduleId {ExamSql.SubjectTestOfSchedule}
              WHERE t.Id = @participantTestId", new { participantTestId });
     }
 
@@ -97,7 +97,7 @@ public class ExamTestRepository : IExamTestRepository
         return _db.QueryFirstOrDefault<int>($@"
             SELECT d.SubjectTestId FROM ExamWorks w
               JOIN pl_ParticipantTests t ON t.Id = w.ParticipantTestId
-              JOIN sh_ExamShedule s ON s.Id = t.SheduleId {ActiveExamSql.SubjectTestOfSchedule}
+              JOIN sh_ExamShedule s ON s.Id = t.SheduleId {ExamSql.SubjectTestOfSchedule}
              WHERE w.Id = @examWorkId", new { examWorkId });
     }
 
@@ -288,9 +288,7 @@ public class ExamTestRepository : IExamTestRepository
         {
             con.Execute($@"
                 INSERT OR IGNORE INTO ExamDurations (ExamWorkId, RemainingSeconds)
-                SELECT w.Id, (COALESCE(ts.Duration, 0) + w.Duration) * 60 FROM ExamWorks w
-                  JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-                  JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+                SELECT w.Id, (COALESCE(ts.Duration, 0) + w.Duration) * 60 FROM {ExamSql.WorkSchedule} {ExamSql.TestSettingsOfSchedule}
                  WHERE w.Id = @examWorkId;
                 UPDATE koge_PPEExams SET ExamStarted = @now
                  WHERE Id = (SELECT PreparedExamId FROM ExamWorks WHERE Id = @examWorkId) AND ExamStarted IS NULL",

@@ -25,9 +25,8 @@ public class ExamWorkRepository : IExamWorkRepository
     public DateTime? GetTimeTill(int examWorkId)
     {
         return _db.QueryFirstOrDefault<DateTime?>($@"
-            SELECT datetime(e.ExamStarted, '+' || (COALESCE(ts.Duration, 0) + w.Duration) || ' minutes') FROM ExamWorks w
-              JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-              JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+            SELECT datetime(e.ExamStarted, '+' || (COALESCE(ts.Duration, 0) + w.Duration) || ' minutes')
+              FROM {ExamSql.WorkSchedule} {ExamSql.TestSettingsOfSchedule}
              WHERE w.Id = @examWorkId", new { examWorkId });
     }
 
@@ -45,9 +44,7 @@ public class ExamWorkRepository : IExamWorkRepository
     public bool GetUsesKeyboard(int examWorkId)
     {
         return _db.QueryFirstOrDefault<bool?>($@"
-            SELECT ts.UsesKeyboard FROM ExamWorks w
-              JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-              JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+            SELECT ts.UsesKeyboard FROM {ExamSql.WorkSchedule} {ExamSql.TestSettingsOfSchedule}
              WHERE w.Id = @examWorkId", new { examWorkId }) ?? false;
     }
 

@@ -44,7 +44,7 @@ public class KimFilesRepository : IKimFilesRepository
 
     public KimFile GetKimFileWithoutDataForPreparedExam()
     {
-        return _db.QueryFirstOrDefault<KimFile>(ActiveExamSql.KimFileWithoutData,
-            new { examId = _db.QueryFirstOrDefault<int>(ActiveExamSql.PreparedExamId) });
+        return _db.QueryFirstOrDefault<KimFile>(ExamSql.KimFileWithoutData,
+            new { examId = _db.QueryFirstOrDefault<int>(ExamSql.PreparedExamId) });
     }
 }

@@ -15,10 +15,8 @@ public class MainTestSettingsRepository : IMainTestSettingsRepository
 
     public MainTestSettings GetByExamWorkId(int examWorkId)
     {
-        return _db.QueryFirstOrDefault<MainTestSettings>(@"
-            SELECT ts.SubjectCode, ts.Duration, ts.AudioDuration, ts.UsesKeyboard FROM ExamWorks w
-              JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-              JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID
+        return _db.QueryFirstOrDefault<MainTestSettings>($@"
+            SELECT ts.SubjectCode, ts.Duration, ts.AudioDuration, ts.UsesKeyboard FROM {ExamSql.WorkSchedule}
               JOIN main_TestSettings ts ON ts.SubjectCode = s.SubjectCode AND ts.ExamDate = s.ExamDate
              WHERE w.Id = @examWorkId", new { examWorkId });
     }

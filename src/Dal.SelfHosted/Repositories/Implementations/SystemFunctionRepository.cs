@@ -65,9 +65,7 @@ public class SystemFunctionRepository : ISystemFunctionRepository
     {
         _db.Execute($@"
             UPDATE ExamDurations SET RemainingSeconds = RemainingSeconds + (
-                SELECT COALESCE(ts.AudioDuration, 0) * 60 FROM ExamWorks w
-                  JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-                  JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+                SELECT COALESCE(ts.AudioDuration, 0) * 60 FROM {ExamSql.WorkSchedule} {ExamSql.TestSettingsOfSchedule}
                  WHERE w.Id = @examWorkId)
              WHERE ExamWorkId = @examWorkId", new { examWorkId });
     }

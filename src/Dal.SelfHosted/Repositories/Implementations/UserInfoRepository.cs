@@ -8,8 +8,8 @@ namespace WELSAREX.Dal.SelfHosted.Repositories.Implementations;
 
 public class UserInfoRepository : IUserInfoRepository
 {
-    private const string Seat = ActiveExamSql.Seat;
-    private const string Active = ActiveExamSql.PreparedExamId;
+    private const string Seat = ExamSql.Seat;
+    private const string Active = ExamSql.PreparedExamId;
 
     private const string PlaceParticipant = @"koge_ParticipantsExamPlaces p
         JOIN pl_ParticipantTests t ON t.Id = p.ParticipantTestID
@@ -191,7 +191,7 @@ public class UserInfoRepository : IUserInfoRepository
     public int GetSubjectTestId(int preparedExamId)
     {
         return _db.QueryFirstOrDefault<int>($@"
-            SELECT d.SubjectTestId FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.SubjectTestOfSchedule}
+            SELECT d.SubjectTestId FROM koge_PPEExams e JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ExamSql.SubjectTestOfSchedule}
              WHERE e.Id = @preparedExamId", new { preparedExamId });
     }
 
@@ -258,9 +258,7 @@ public class UserInfoRepository : IUserInfoRepository
     {
         return _db.QueryFirstOrDefault<ExamTimers>($@"
             SELECT e.ExamStarted, COALESCE(ts.Duration, 0) + w.Duration AS Duration, d.RemainingSeconds, w.LocalTimerValue
-              FROM ExamWorks w
-              JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
-              JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID {ActiveExamSql.TestSettingsOfSchedule}
+              FROM {ExamSql.WorkSchedule} {ExamSql.TestSettingsOfSchedule}
               LEFT JOIN ExamDurations d ON d.ExamWorkId = w.Id
              WHERE w.Id = @examWorkId", new { examWorkId });
     }

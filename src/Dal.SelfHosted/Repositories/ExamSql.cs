@@ -1,9 +1,9 @@
 namespace WELSAREX.Dal.SelfHosted.Repositories;
 
 /// <summary>
-/// Общие части запросов об активном подготовленном экзамене и участнике на его посадочном месте
+/// Общие части запросов: активный подготовленный экзамен, участник на его посадочном месте, расписание и настройки теста
 /// </summary>
-public static class ActiveExamSql
+public static class ExamSql
 {
     /// <summary>
     /// Подготовленный экзамен, с которым работает станция: тот, чей статус она ставила последним
@@ -20,6 +20,13 @@ public static class ActiveExamSql
         JOIN koge_ParticipantsExamPlaces p ON p.Id = e.ParticipantExamPlaceId
         JOIN pl_ParticipantTests t ON t.Id = p.ParticipantTestID
         JOIN pl_UserInfo u ON u.Id = t.ParticipantId";
+
+    /// <summary>
+    /// Работа w, её подготовленный экзамен e и строка расписания s
+    /// </summary>
+    public const string WorkSchedule = @"ExamWorks w
+        JOIN koge_PPEExams e ON e.Id = w.PreparedExamId
+        JOIN sh_ExamShedule s ON s.Id = e.ExamSheduleID";
 
     /// <summary>
     /// Тест по предмету (d.SubjectTestId) строки расписания s
