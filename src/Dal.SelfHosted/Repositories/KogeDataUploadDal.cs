@@ -6,6 +6,7 @@ using WELSAREX.Dal.SelfHosted.Models.KogeDto;
 using WELSAREX.Models.SelfHosted;
 using WELSAREX.Models.SelfHosted.Dto;
 using WELSAREX.Web.SelfHosted.Identity;
+using WELSAREX.Web.SelfHosted.UserStore_Dal;
 
 namespace WELSAREX.Dal.SelfHosted.Repositories;
 
@@ -70,7 +71,8 @@ public class KogeDataUploadDal
     /// <summary>
     /// Учётные записи для участников и работников плана: логин из pl_UserInfo, пароль из их кода активации
     /// (в нижнем регистре). Участникам (роль participants) e-mail считается подтверждённым, работникам
-    /// (роль techspec) нет: специалист входит без e-mail. Повторная загрузка обновляет пароль.
+    /// (роль techspec) нет: специалист входит без e-mail. Новая запись вставляется запросом Sql.CreateAsync, повторная
+    /// загрузка обновляет пароль.
     /// </summary>
     public void GenerateUserLogins()
     {
@@ -90,21 +92,29 @@ public class KogeDataUploadDal
         var hasher = new PasswordHasher<User>();
         foreach (var login in logins)
         {
-            var userId = Con.ExecuteScalar<string>(@"
-                INSERT INTO AspNetUsers (Id, FirstName, LastName, UserName, PasswordHash, SecurityStamp, EmailConfirmed, LockoutEnabled, AccessFailedCount)
-                VALUES (@id, @Name, @Surname, @Login, @hash, @stamp, @confirmed, 1, 0)
-                ON CONFLICT (UserName) DO UPDATE SET PasswordHash = excluded.PasswordHash, AccessFailedCount = 0, LockoutEnd = NULL
-                RETURNING Id",
-                new
+            var hash = hasher.HashPassword(null, login.Password.ToLower());
+            var userId = Con.ExecuteScalar<string>("SELECT Id FROM AspNetUsers WHERE UserName = @Login", new { login.Login }, _tx);
+            if (userId == null)
+            {
+                var user = new User
                 {
-                    id = Guid.NewGuid().ToString(),
-                    login.Name,
-                    login.Surname,
-                    login.Login,
-                    hash = hasher.HashPassword(null, login.Password.ToLower()),
-                    stamp = Guid.NewGuid().ToString(),
-                    confirmed = login.Role == "participants"
-                }, _tx);
+                    Id = Guid.NewGuid().ToString(),
+                    FirstName = login.Name,
+                    LastName = login.Surname,
+                    UserName = login.Login,
+                    PasswordHash = hash,
+                    SecurityStamp = Guid.NewGuid().ToString(),
+                    EmailConfirmed = login.Role == "participants",
+                    LockoutEnabled = true
+                };
+                Execute(Sql.CreateAsync, user);
+                userId = user.Id;
+            }
+            else
+            {
+                Execute("UPDATE AspNetUsers SET PasswordHash = @hash, AccessFailedCount = 0, LockoutEnd = NULL WHERE Id = @userId", new { hash, userId });
+            }
+
             Execute("INSERT OR IGNORE INTO AspNetRoles (Name) VALUES (@Role)", new { login.Role });
             Execute("INSERT OR IGNORE INTO AspNetUserRoles (UserId, RoleId) SELECT @userId, Id FROM AspNetRoles WHERE Name = @Role",
                 new { userId, login.Role });
