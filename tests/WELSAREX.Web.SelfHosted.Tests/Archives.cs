@@ -38,7 +38,7 @@ public static class Archives
     public static Dictionary<string, byte[]> SeatingEntries(DateTime examDate)
     {
         var e = new Dictionary<string, byte[]>();
-        Add(e, "sh_ExamShedule.xml", new sh_ExamShedule { Id = 1, Date = examDate, ExamDayPeriodId = 1 });
+        Add(e, "sh_ExamShedule.xml", new sh_ExamShedule { Id = 1, Date = examDate, ExamDayPeriodId = 5 });
         Add(e, "koge_DocumentTypes_2_4.xml", new koge_DocumentTypes { Id = 1, Name = "Паспорт гражданина РФ" });
         Add(e, "koge_PPEExamStatuses.xml", new koge_PPEExamStatuses { Id = 1, Name = "Подготовлен" });
         Add(e, "kimc_Parallels.xml", new kimc_Parallels { Id = 1, Code = 11, Name = "11", Uid = Guid.Parse("11111111-1111-1111-1111-111111111111") });
@@ -63,7 +63,7 @@ public static class Archives
         Add(e, "main_Test.xml", new main_Test { Id = 1, Name = "Информатика, 11 класс", Description = "Компьютерная форма", Duration = 60 });
         Add(e, "main_SubjectTests.xml", new main_SubjectTests { Id = 1, TestId = 1, SubjectExamsId = 1, ParallelId = 1 });
         Add(e, "sh_ExamDays.xml", new sh_ExamDays { Id = 1, SubjectTestId = 1 });
-        Add(e, "sh_ExamDayPeriods.xml", new sh_ExamDayPeriods { Id = 1, ExamDayId = 1 });
+        Add(e, "sh_ExamDayPeriods.xml", new sh_ExamDayPeriods { Id = 5, ExamDayId = 1 });
         Add(e, "koge_PPEExams.xml", new koge_PPEExams { Id = 1, PPEID = 1, ExamSheduleID = 1, ActivationCodeID = 1, PpeExamGuid = Guid.Parse("22222222-2222-2222-2222-222222222222") });
         Add(e, "pl_Classes.xml", new pl_Classes { Id = 1, OOId = 1, ParallelId = 1, Name = "11А" });
         Add(e, "pl_Participants.xml", new pl_Participants { Id = 1, OOId = 1, ClassId = 1 }, new pl_Participants { Id = 2, OOId = 1, ClassId = 1, IsOvz = true });

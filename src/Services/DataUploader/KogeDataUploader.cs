@@ -681,7 +681,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 if (msubjectExam == null)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти subjectExam {subjectExamsId}");
 
-                var date = examShedule.FirstOrDefault(x => x.ExamDayPeriodId == correspondingExamDay.Id)?.Date;
+                var date = examShedule.FirstOrDefault(x => x.ExamDayPeriodId == examDayPeriod.Id)?.Date;
 
                 if (!date.HasValue)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти расписание для дня {correspondingExamDay.Id}");
@@ -708,6 +708,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             var retVal = new Dictionary<int, int>();
 
             var shExamDays = (List<sh_ExamDays>)GetList(typeof(List<sh_ExamDays>), "sh_ExamDays.xml");
+            var shExamDayPeriods = (List<sh_ExamDayPeriods>)GetList(typeof(List<sh_ExamDayPeriods>), "sh_ExamDayPeriods.xml");
 
             foreach (var examDay in shExamDays)
             {
@@ -723,7 +724,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 if (msubjectExam == null)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти subjectExam {subjectExamsId}");
 
-                var date = examShedule.FirstOrDefault(x => x.ExamDayPeriodId == examDay.Id)?.Date;
+                var date = examShedule.FirstOrDefault(x => shExamDayPeriods.Any(p => p.Id == x.ExamDayPeriodId && p.ExamDayId == examDay.Id))?.Date;
 
                 if (!date.HasValue)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти расписание для дня {examDay.Id}");
