@@ -51,7 +51,7 @@ public class ExamResultsTests
         var checkSum = results.GetProperty("CheckSum").GetString();
         Assert.Equal(Services.CheckSumCalculator.GenerateCheckSum(
             $"1:{{\"TaskType\":{{\"Code\":1}},\"Text\":\"42\"}};2:;3:;4:{{\"TaskType\":{{\"Code\":2}},\"FileId\":{station.Sql("SELECT max(Id) FROM kim_Files")}}}"), checkSum);
-        Assert.Equal(checkSum, station.Sql($"SELECT CheckSum FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Equal(checkSum, station.Sql("SELECT CheckSum FROM ExamWorks WHERE Id = @workId", new { workId }));
 
         var preprof = await station.GetJsonAsync<JsonElement>($"{R}preprof/{workId}");
         Assert.Equal(60, preprof.GetProperty("MainTestSettings").GetProperty("Duration").GetInt32());
@@ -83,7 +83,7 @@ public class ExamResultsTests
         var results = await station.GetJsonAsync<JsonElement>($"{R}{workId}");
         Assert.False(results.GetProperty("WasParticipantPresent").GetBoolean());
         Assert.Equal(JsonValueKind.Null, results.GetProperty("CheckSum").ValueKind);
-        Assert.Equal(DBNull.Value, station.Sql($"SELECT CheckSum FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Null(station.Sql("SELECT CheckSum FROM ExamWorks WHERE Id = @workId", new { workId }));
     }
 
     [Fact]
@@ -109,7 +109,7 @@ public class ExamResultsTests
         Assert.Equal(1, results.GetProperty("Info").GetProperty("RemovedFromExam").GetInt32());
 
         await station.PutJsonAsync(R + "setisvoicepartdismissed", new { ExamWorkId = workId, IsVoicePartDismissed = true });
-        Assert.Equal(1L, station.Sql($"SELECT IsVoicePartDismissed FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Equal(1L, station.Sql("SELECT IsVoicePartDismissed FROM ExamWorks WHERE Id = @workId", new { workId }));
 
         Assert.Equal("true", await station.Client.GetStringAsync($"{R}enableChangePublish/{workId}"));
         await station.SetStatusAsync(examId, 8);
@@ -127,7 +127,7 @@ public class ExamResultsTests
         await station.PutJsonAsync("api/exam/test/saveanswer", new { AnswerId = answers[1].GetProperty("Id").GetInt32(), HtmlText = "{\"TaskType\":{\"Code\":11}}" });
 
         await station.PostJsonAsync(R + "removevoiceanswersactiveexam", workId);
-        Assert.Equal("{\"TaskType\":{\"Code\":1}}|", station.Sql($"SELECT group_concat(COALESCE(Answer, ''), '|') FROM ExamWorkAnswers WHERE ExamWorkId = {workId} AND VariantTaskId IN (2000, 2001)"));
+        Assert.Equal("{\"TaskType\":{\"Code\":1}}|", station.Sql("SELECT group_concat(COALESCE(Answer, ''), '|') FROM ExamWorkAnswers WHERE ExamWorkId = @workId AND VariantTaskId IN (2000, 2001)", new { workId }));
     }
 
     [Fact]

@@ -58,11 +58,11 @@ public class ExamTestTests
         await station.PostJsonAsync(E + "examwork/setuseblanks", true);
         await station.PostJsonAsync(E + "createchecksum", new { ExamWorkId = workId, Value = "0123456789" });
         await station.PostJsonAsync(E + "savelocaltimervalue", new { ExamWorkId = workId, Value = 77 });
-        Assert.Equal("1|0123456789|77|3600", station.Sql($@"SELECT w.UseBlanks || '|' || w.CheckSum || '|' || w.LocalTimerValue || '|' || d.RemainingSeconds
-            FROM ExamWorks w JOIN ExamDurations d ON d.ExamWorkId = w.Id WHERE w.Id = {workId}"));
+        Assert.Equal("1|0123456789|77|3600", station.Sql(@"SELECT w.UseBlanks || '|' || w.CheckSum || '|' || w.LocalTimerValue || '|' || d.RemainingSeconds
+            FROM ExamWorks w JOIN ExamDurations d ON d.ExamWorkId = w.Id WHERE w.Id = @workId", new { workId }));
 
         await station.Client.PutAsync($"{E}examwork/finish/{workId}/10", null);
-        Assert.Equal(10L, station.Sql($"SELECT Status FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Equal(10L, station.Sql("SELECT Status FROM ExamWorks WHERE Id = @workId", new { workId }));
         Assert.Equal("AllVariantFinish", (await station.GetJsonAsync<JsonElement>($"{E}variant/resolve/{subjectTestId}")).GetProperty("ResultCode").GetString());
         Assert.Equal("1000017", (await station.GetJsonAsync<JsonElement>($"{E}currentParticipantTest/{workId}")).GetProperty("KimNumber").GetString());
     }
@@ -93,7 +93,7 @@ public class ExamTestTests
         Assert.Equal("Запрещено отвечать на вопросы не входящие в текущую работу!", outside.GetProperty("ReasonPhrase").GetString());
 
         await station.Client.GetAsync($"{E}examwork/timepassed/{workId}");
-        Assert.Equal(11L, station.Sql($"SELECT Status FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Equal(11L, station.Sql("SELECT Status FROM ExamWorks WHERE Id = @workId", new { workId }));
     }
 
     [Fact]
@@ -121,8 +121,8 @@ public class ExamTestTests
         Assert.Equal("Номер штрих-кода введён ранее", await Blank("2280000000011"));
         Assert.Equal("Невозможно использовать указанный штрихкод", await Blank("2280000000028"));
 
-        Assert.Equal("2280000000011", station.Sql($"SELECT group_concat(BlankNumber) FROM ExamWorkBlanks WHERE ExamWorkId = {workId}"));
-        Assert.Equal("K1", station.Sql($"SELECT ComplectName FROM ExamWorks WHERE Id = {workId}"));
+        Assert.Equal("2280000000011", station.Sql("SELECT group_concat(BlankNumber) FROM ExamWorkBlanks WHERE ExamWorkId = @workId", new { workId }));
+        Assert.Equal("K1", station.Sql("SELECT ComplectName FROM ExamWorks WHERE Id = @workId", new { workId }));
         Assert.Equal(firstWorkId, Convert.ToInt32(station.Sql("SELECT ExamWorkId FROM ExamWorkBlanks WHERE BlankNumber = '2280000000028'")));
     }
 
@@ -137,9 +137,9 @@ public class ExamTestTests
         var running = await station.StartWorkAsync(examId, "p2");
         await station.PostJsonAsync(E + "createexamdurationrecord", running);
         await station.PostJsonAsync(E + "createexamdurationrecord", running);
-        Assert.Equal(1L, station.Sql($"SELECT count(*) FROM ExamDurations WHERE ExamWorkId = {running}"));
+        Assert.Equal(1L, station.Sql("SELECT count(*) FROM ExamDurations WHERE ExamWorkId = @running", new { running }));
 
-        long Remaining(int workId) => (long)station.Sql($"SELECT RemainingSeconds FROM ExamDurations WHERE ExamWorkId = {workId}");
+        long Remaining(int workId) => (long)station.Sql("SELECT RemainingSeconds FROM ExamDurations WHERE ExamWorkId = @workId", new { workId });
         async Task RunJobAsync(long expected, int workId)
         {
             var scheduler = await station.Services.GetRequiredService<ISchedulerFactory>().GetScheduler();

@@ -31,7 +31,7 @@ public class FilesTests
         var textResponse = await station.Client.GetAsync(F + textId);
         Assert.Equal(text, await textResponse.Content.ReadAsByteArrayAsync());
         Assert.Equal("attachment", textResponse.Content.Headers.ContentDisposition.DispositionType);
-        Assert.Equal(5L, station.Sql($"SELECT LinkTypeId FROM kim_Files WHERE Id = {textId}"));
+        Assert.Equal(5L, station.Sql("SELECT LinkTypeId FROM kim_Files WHERE Id = @textId", new { textId }));
         var pngResponse = await station.Client.GetAsync($"{F}{pngId}.png/ext");
         Assert.Equal(png, await pngResponse.Content.ReadAsByteArrayAsync());
         Assert.Equal("inline", pngResponse.Content.Headers.ContentDisposition.DispositionType);

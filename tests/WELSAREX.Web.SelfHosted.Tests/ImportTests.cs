@@ -74,7 +74,7 @@ public class ImportTests
             Assert.Equal(HttpStatusCode.OK, kim.StatusCode);
         }
 
-        Assert.Equal(1L, station.Sql($"SELECT count(*) FROM koge_ExamFiles WHERE ExamID = {examId} AND FileType = 1"));
+        Assert.Equal(1L, station.Sql("SELECT count(*) FROM koge_ExamFiles WHERE ExamID = @examId AND FileType = 1", new { examId }));
         Assert.Equal(Archives.DataZip(), station.Sql("SELECT f.Data FROM kim_Files f JOIN koge_ExamFiles ef ON ef.FileID = f.Id"));
 
         var act = await station.GetJsonAsync<JsonElement>("api/import/act");

@@ -141,16 +141,16 @@ public class ParticipantLoginTests
         var placeId = await station.SeatAsync(examId, "p1");
 
         await station.Client.GetAsync(P + "closeexambyabsenceofparticipantpre");
-        Assert.Equal(1L, station.Sql($"SELECT ParticipantAbsent FROM koge_PPEExams WHERE Id = {examId}"));
+        Assert.Equal(1L, station.Sql("SELECT ParticipantAbsent FROM koge_PPEExams WHERE Id = @examId", new { examId }));
         Assert.Equal(0L, station.Sql("SELECT count(*) FROM ExamWorks"));
 
         var workId = await station.Client.GetStringAsync(P + "closeexambyabsenceofparticipant");
-        Assert.Equal(12L, station.Sql($"SELECT Status FROM ExamWorks WHERE Id = {workId} AND Login = 'p1'"));
+        Assert.Equal(12L, station.Sql("SELECT Status FROM ExamWorks WHERE Id = @workId AND Login = 'p1'", new { workId }));
 
         var otherWorkId = await station.Client.GetStringAsync($"{P}closeexambyabsenceofparticipantwithchangeplace/{placeId + 1}");
         Assert.NotEqual(workId, otherWorkId);
-        Assert.Equal(12L, station.Sql($"SELECT Status FROM ExamWorks WHERE Id = {otherWorkId} AND Login = 'p2'"));
-        Assert.Equal((long)placeId + 1, station.Sql($"SELECT ParticipantExamPlaceId FROM koge_PPEExams WHERE Id = {examId}"));
+        Assert.Equal(12L, station.Sql("SELECT Status FROM ExamWorks WHERE Id = @otherWorkId AND Login = 'p2'", new { otherWorkId }));
+        Assert.Equal((long)placeId + 1, station.Sql("SELECT ParticipantExamPlaceId FROM koge_PPEExams WHERE Id = @examId", new { examId }));
     }
 
     [Fact]
@@ -172,7 +172,7 @@ public class ParticipantLoginTests
 
         await station.PostJsonAsync(P + "savekimnumberfileid", new { PreparedExamId = examId, FileId = 501 });
         await station.PostJsonAsync(P + "SaveVoiceIsFirst", new { PreparedExamId = examId.ToString(), VoiceIsFirst = 1 });
-        Assert.Equal("501|1", station.Sql($"SELECT KimNumberFileId || '|' || VoiceIsFirst FROM koge_PPEExams WHERE Id = {examId}"));
+        Assert.Equal("501|1", station.Sql("SELECT KimNumberFileId || '|' || VoiceIsFirst FROM koge_PPEExams WHERE Id = @examId", new { examId }));
 
         await station.PostJsonAsync(S + "log", new { Message = "проверка", UserId = 7 });
         Assert.Equal("проверка", station.Sql("SELECT Message FROM SystemLog WHERE UserId = 7"));
@@ -183,8 +183,8 @@ public class ParticipantLoginTests
         Assert.Equal("false", await station.Client.GetStringAsync($"{S}validateparticipantactivationcode?code=Part2&preparedExamId={examId}"));
 
         await station.Client.PostAsync($"{S}update-voice-part-answers-status?examWorkId={workId}", null);
-        Assert.Equal("0,1,0,0", station.Sql($"SELECT group_concat(Status) FROM (SELECT Status FROM ExamWorkAnswers WHERE ExamWorkId = {workId} ORDER BY Id)"));
+        Assert.Equal("0,1,0,0", station.Sql("SELECT group_concat(Status) FROM (SELECT Status FROM ExamWorkAnswers WHERE ExamWorkId = @workId ORDER BY Id)", new { workId }));
         await station.Client.PostAsync($"{S}add-work-time-for-audio?examWorkId={workId}", null);
-        Assert.Equal(4200L, station.Sql($"SELECT RemainingSeconds FROM ExamDurations WHERE ExamWorkId = {workId}"));
+        Assert.Equal(4200L, station.Sql("SELECT RemainingSeconds FROM ExamDurations WHERE ExamWorkId = @workId", new { workId }));
     }
 }

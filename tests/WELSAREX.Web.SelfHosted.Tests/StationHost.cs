@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using Dapper;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
@@ -79,13 +80,10 @@ public sealed class StationHost : IAsyncDisposable
     /// <summary>
     /// The first value of a query on the station's SQLite file
     /// </summary>
-    public object Sql(string sql)
+    public object Sql(string sql, object param = null)
     {
         using var connection = new SqliteConnection("Data Source=" + DbFile);
-        connection.Open();
-        using var command = connection.CreateCommand();
-        command.CommandText = sql;
-        return command.ExecuteScalar();
+        return connection.ExecuteScalar(sql, param);
     }
 
     /// <summary>
@@ -111,8 +109,8 @@ public sealed class StationHost : IAsyncDisposable
     /// </summary>
     public async Task<int> SeatAsync(int examId, string login)
     {
-        var placeId = Convert.ToInt32(Sql($@"SELECT p.Id FROM koge_ParticipantsExamPlaces p JOIN pl_ParticipantTests t ON t.Id = p.ParticipantTestID
-            JOIN pl_UserInfo u ON u.Id = t.ParticipantId WHERE p.PPEExamsID = {examId} AND u.Login = '{login}'"));
+        var placeId = Convert.ToInt32(Sql(@"SELECT p.Id FROM koge_ParticipantsExamPlaces p JOIN pl_ParticipantTests t ON t.Id = p.ParticipantTestID
+            JOIN pl_UserInfo u ON u.Id = t.ParticipantId WHERE p.PPEExamsID = @examId AND u.Login = @login", new { login, examId }));
         (await PostJsonAsync("api/participantlogin/updatepreparedexamplace",
             new { preparedExamId = examId, participantExamPlaceId = placeId })).EnsureSuccessStatusCode();
         return placeId;
