@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Identity;
 using WELSAREX.Dal.SelfHosted.Configuration;
+using WELSAREX.Dal.SelfHosted.Repositories.Implementations;
 
 namespace WELSAREX.Web.SelfHosted.Identity;
 
@@ -35,7 +36,7 @@ public class IdentityUserManager
 
     public Task<User> FindByNameAsync(string userName)
     {
-        return Task.FromResult(_db.QueryFirstOrDefault<User>("SELECT * FROM AspNetUsers WHERE UserName = @userName", new { userName }));
+        return Task.FromResult(new UserRepository(_db).GetUser(userName));
     }
 
     public Task<bool> CheckPasswordAsync(User user, string password)

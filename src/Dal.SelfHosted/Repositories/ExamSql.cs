@@ -42,6 +42,11 @@ public static class ExamSql
         " LEFT JOIN main_TestSettings ts ON ts.SubjectCode = s.SubjectCode AND ts.ExamDate = s.ExamDate";
 
     /// <summary>
+    /// Ответ a дан: не пустой
+    /// </summary>
+    public const string Answered = "(a.Answer IS NOT NULL AND a.Answer <> '')";
+
+    /// <summary>
     /// Архив КИМ (без данных), привязанный к подготовленному экзамену @examId
     /// </summary>
     public const string KimFileWithoutData = @"

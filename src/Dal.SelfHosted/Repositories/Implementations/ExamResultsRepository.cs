@@ -7,7 +7,7 @@ namespace WELSAREX.Dal.SelfHosted.Repositories.Implementations;
 
 public class ExamResultsRepository : IExamResultsRepository
 {
-    private const string Answered = "(a.Answer IS NOT NULL AND a.Answer <> '')";
+    private const string Answered = ExamSql.Answered;
 
     private readonly IDatabase _db;
 

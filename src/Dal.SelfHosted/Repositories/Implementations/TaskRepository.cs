@@ -13,7 +13,7 @@ public class TaskRepository : ITaskRepository
         JOIN kim_VariantTasks vt ON vt.Id = a.VariantTaskId
         LEFT JOIN kim_HtmlXmlText h ON h.Id = vt.HtmlTextId";
 
-    private const string Answered = "(a.Answer IS NOT NULL AND a.Answer <> '')";
+    private const string Answered = ExamSql.Answered;
 
     private readonly IDatabase _db;
 
