@@ -102,10 +102,17 @@ public class AccountTests
         await station.PostJsonAsync("api/exam/test/createexamdurationrecord", workId);
         Assert.StartsWith(DateTime.UtcNow.ToString("yyyy-MM-ddT"), await station.Client.GetStringAsync("api/user/sessionTime"));
 
-        // the station's newest work is now another participant's, while the cache still holds p1
+        // the seat changes to p2: the user and the KIM page follow it; the newest work is still p1's
         await station.SeatAsync(examId, "p2");
-        await station.Client.GetStringAsync("api/participantlogin/closeexambyabsenceofparticipant");
+        var kimNumber = Services.KimHelper.GetKimNumberById(2);
+        user = await station.GetJsonAsync<JsonElement>("api/user");
+        Assert.Equal(("p2", kimNumber), (user.GetProperty("Login").GetString(), user.GetProperty("KimNumber").GetString()));
+        Assert.StartsWith($"<div>КИМ {kimNumber}</div>", await station.Client.GetStringAsync("api/kimtemplate/101"));
         Assert.Equal("true", await station.Client.GetStringAsync("api/Account/IsSessionClearNeeded"));
         Assert.Equal(HttpStatusCode.OK, (await station.Client.PutAsync("api/Account/ClearCurrentSession", null)).StatusCode);
+
+        // closing p2's exam for absence makes p2's work the newest
+        await station.Client.GetStringAsync("api/participantlogin/closeexambyabsenceofparticipant");
+        Assert.Equal("false", await station.Client.GetStringAsync("api/Account/IsSessionClearNeeded"));
     }
 }

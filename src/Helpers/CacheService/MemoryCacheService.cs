@@ -81,24 +81,21 @@ namespace WELSAREX.Web.SelfHosted.Helpers.CacheService
         public void Set(string key, object value) => _cache.Set(key, value);
 
         /// <summary>
-        /// Значение из кэша; данные участника активного подготовленного экзамена, его номер КИМ и начало сессии
-        /// при первом обращении читаются из БД и кладутся в кэш. Пустое значение не кэшируется.
+        /// Значение, заданное через Set, из кэша; иначе данные участника, сидящего сейчас на месте активного подготовленного
+        /// экзамена, его номер КИМ и начало сессии читаются из БД при каждом обращении: место может смениться.
         /// </summary>
         public object Cache(string key)
         {
             if (_cache.TryGetValue(key, out var value))
                 return value;
 
-            value = key switch
+            return key switch
             {
                 CacheConstants.UserInfo => _userInfoRepository.GetActiveUserInfo(),
                 CacheConstants.KimNumber => _userInfoRepository.GetKimNumberByPreparedExamId(_userInfoRepository.GetActivePreparedExamId()),
                 CacheConstants.SessionTime => _examTestRepository.GetActiveExamStarted()?.ExamStarted,
                 _ => null
             };
-            if (value != null)
-                Set(key, value);
-            return value;
         }
 
         public void Clear()
