@@ -111,7 +111,7 @@ namespace WELSAREX.Web.SelfHosted.Api
 
             if (!manager.CheckPasswordAsync(user, loginModel.Password.ToLower()).Result)
             {
-                manager.AccessFailedAsync(user);
+                await manager.AccessFailedAsync(user);
                 if (manager.IsLockedOutAsync(user).Result)
                 {
                     addError("invalid_grant", "User is lockedout.");
@@ -157,7 +157,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 }
             }
 
-            AuthenticateByLogin(user);
+            await AuthenticateByLogin(user);
             return new ChallengeResult(CookieAuthenticationDefaults.AuthenticationScheme);
         }
 
@@ -287,7 +287,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             return Ok();
         }
 
-        private void AuthenticateByLogin(Identity.User user)
+        private async Task AuthenticateByLogin(Identity.User user)
         {
             WebContext.Clear(HttpContext.Session);
             var claims = new List<Claim>
@@ -298,7 +298,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             };
 
             ClaimsIdentity claimsIdentity = new ClaimsIdentity(claims, "ApplicationCookie", ClaimTypes.Name, ClaimTypes.Name);
-            HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(claimsIdentity));
+            await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(claimsIdentity));
         }
     }
 }

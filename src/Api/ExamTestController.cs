@@ -45,21 +45,17 @@ namespace WELSAREX.Web.SelfHosted.Api
         /// </summary>
         [Route("api/exam/test/examwork/participantTest/subjecttest")]
         [HttpGet]
-        public int GetSubjecttestByParticipantTest()
+        public ActionResult<int> GetSubjecttestByParticipantTest()
         {
             var claimsIdentity = (ClaimsIdentity)User.Identity;
-            if (!int.TryParse(claimsIdentity.FindFirst("ParticipantTestId").Value, out var participanttestid))
+            if (!int.TryParse(claimsIdentity.FindFirst("ParticipantTestId")?.Value, out var participanttestid))
             {
-                HttpContext.Response.ContentType = "text/plain";
-                HttpContext.Response.StatusCode = 400;
-                HttpContext.Response.WriteAsync("Participant not found");
+                return BadRequest("Participant not found");
             }
             var subject_test = _examTestRepository.GetSubjecttestByParticipantTest(participanttestid);
             if (!subject_test.HasValue)
             {
-                HttpContext.Response.ContentType = "text/plain";
-                HttpContext.Response.StatusCode = 400;
-                HttpContext.Response.WriteAsync("Subjecttest not found");
+                return BadRequest("Subjecttest not found");
             }
             return subject_test.Value;
         }
@@ -337,7 +333,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             }
 
             var re = true;
-            if (model.BlankNumber.Length != 13 || !long.TryParse(model.BlankNumber, out var x))
+            if (model.BlankNumber.Length != 13 || !long.TryParse(model.BlankNumber, System.Globalization.NumberStyles.None, null, out var x))
             {
                 re = false;
             }
@@ -424,7 +420,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         /// </summary>
         [Route("api/exam/test/saveanswer")]
         [HttpPut]
-        public HttpResponseMessage SaveAnswer([FromBody] MyClass ans)
+        public IActionResult SaveAnswer([FromBody] MyClass ans)
         {
             HttpResponseMessage rm;
             try
@@ -482,7 +478,8 @@ namespace WELSAREX.Web.SelfHosted.Api
                     ReasonPhrase = e.Message.Replace(Environment.NewLine, " ")
                 };
             }
-            return rm;
+            // ASP.NET Core would write an HttpResponseMessage as a JSON object with status 200, so its status and reason go out as the response.
+            return StatusCode((int)rm.StatusCode, rm.ReasonPhrase);
         }
 
         /// <summary>
@@ -511,7 +508,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         /// Очистить длительность экзаменов
         /// </summary>
         [HttpPost]
-        [AllowAnonymous]
+        [Authorize]
         [Route("api/exam/test/clearexamduration")]
         public void ClearExamDuration()
         {

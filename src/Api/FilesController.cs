@@ -62,14 +62,15 @@ namespace WELSAREX.Web.SelfHosted.Api
             if (rangeHeader != null)
             {
                 var byteRange = rangeHeader.Ranges.Single();
-                var startBytes = byteRange.From ?? 0;
-                var toByte = (startBytes == 0 && !byteRange.To.HasValue) ? bytesSize / 2 : byteRange.To ?? endBytes;
+                // a range without a start asks for the file's last To bytes; an end past the file stops at its last byte
+                var startBytes = byteRange.From ?? Math.Max(bytesSize - byteRange.To.Value, 0);
+                var toByte = (startBytes == 0 && !byteRange.To.HasValue) ? bytesSize / 2 : byteRange.From.HasValue ? Math.Min(byteRange.To ?? endBytes, endBytes) : endBytes;
                 var endBytes2 = toByte;
 
                 var returnBytes = new byte[endBytes2 - startBytes + 1];
                 if (startBytes > 0 || endBytes2 < endBytes)
                 {
-                    Array.Copy(content, byteRange.From ?? 0, returnBytes, 0, returnBytes.Length);
+                    Array.Copy(content, startBytes, returnBytes, 0, returnBytes.Length);
                     content = returnBytes;
                     isPartial = true;
                 }
@@ -275,17 +276,17 @@ namespace WELSAREX.Web.SelfHosted.Api
 
         [HttpDelete]
         [Route("api/files/delete/{id:int}")]
-        public HttpResponseMessage DeleteFile(int id)
+        public IActionResult DeleteFile(int id)
         {
             try
             {
                 _kimFilesRepository.DeleteFile(id);
 
-                return new HttpResponseMessage(HttpStatusCode.OK);
+                return Ok();
             }
             catch (Exception ex)
             {
-                return new HttpResponseMessage(HttpStatusCode.OK) { ReasonPhrase = ex.Message };
+                return BadRequest(ex.Message);
             }
         }
 

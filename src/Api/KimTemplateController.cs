@@ -35,8 +35,9 @@ namespace WELSAREX.Web.SelfHosted.Api
         [HttpGet("/bundles/{type}/{filename}")]
         public IActionResult GetFile(string type, string filename, string v)
         {
-            var filePath = Path.Combine(_environment.WebRootPath, "bundles", type, filename + "." + type);
-            if (System.IO.File.Exists(filePath))
+            var bundlesPath = Path.GetFullPath(Path.Combine(_environment.WebRootPath, "bundles")) + Path.DirectorySeparatorChar;
+            var filePath = Path.GetFullPath(Path.Combine(bundlesPath, type, filename + "." + type));
+            if (filePath.StartsWith(bundlesPath) && System.IO.File.Exists(filePath))
             {
                 return PhysicalFile(filePath, type == "css" ? "text/css" : "text/javascript");
             }
@@ -50,7 +51,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             var templateWithParents = _kimTemplateRepository.GetHtmlTemplate(id);
             if (templateWithParents == null)
             {
-                throw new Exception($"Error {HttpStatusCode.NotFound}");
+                return NotFound();
             }
 
             ProcessHtmlTemplate(templateWithParents);
@@ -97,7 +98,7 @@ namespace WELSAREX.Web.SelfHosted.Api
 
                 string escapedTitle = titleSubstring.Replace("'", "\\'");
 
-                string onClick = $"onclick=\"event.preventDefault(); fetch('{match.Groups[1].Value}/{titleSubstring}/ext').then(response => {{" +
+                string onClick = $"onclick=\"event.preventDefault(); fetch('{match.Groups[1].Value}/{escapedTitle}/ext').then(response => {{" +
                                  $" }}).catch(error => {{" +
                                  $"  }});\"";
 

@@ -170,7 +170,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         [HttpGet]
         public IActionResult ValidateDocument(string series, string number, int type)
         {
-            var validator = _validators[type];
+            var validator = _validators.GetValueOrDefault(type, _validators[0]);
 
             var isValid = validator.Validate(series, number);
 
@@ -185,7 +185,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         public IActionResult ValidateDocumentByExamId(string series, string number, int examId)
         {
             var typeid = _userInfoRepository.GetDocumentTypeByPreparedExamId(examId);
-            var validator = _validators[typeid];
+            var validator = _validators.GetValueOrDefault(typeid, _validators[0]);
 
             var isValid = validator.Validate(series, number);
             return Ok(isValid);
@@ -371,6 +371,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             catch (Exception exc)
             {
                 logger.Error(exc, "UpdateFromCorrectionIssue");
+                throw;
             }
         }
 
@@ -511,7 +512,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 Document = x.DocumentSeries + " - " + x.DocumentNumber,
                 Place = x.PlaceRowNum + ":" + x.PlaceColNum,
                 Selected = x.Selected
-            }).OrderBy(x => x.Place).ToList();
+            }).OrderBy(x => x.Place, StringComparer.Create(System.Globalization.CultureInfo.InvariantCulture, System.Globalization.CompareOptions.NumericOrdering)).ToList();
         }
 
         [Route("savekimnumberfileid")]
@@ -530,6 +531,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             }
             catch (Exception exc) {
                 logger.Error(exc, "SaveIsVoiceFirstIssue");
+                throw;
             }
         }
 

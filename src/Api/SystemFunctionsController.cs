@@ -75,6 +75,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             {
                 Console.WriteLine("Failed to update prepared exam status. Message: " + exc.Message + " on " + exc.StackTrace);
                 logger.Error(exc, "UpdatePreparedExamStatusIssue");
+                throw;
             }
 
             return Ok();
@@ -94,6 +95,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             {
                 Console.WriteLine("Failed to update voice part answers status. Message: " + exc.Message + " on " + exc.StackTrace);
                 logger.Error(exc, "UpdateVoicePartAnswersStatusIssue");
+                throw;
             }
 
             return Ok();
@@ -113,6 +115,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             {
                 Console.WriteLine("Failed toadd-work-time-for-audi. Message: " + exc.Message + " on " + exc.StackTrace);
                 logger.Error(exc, "add-work-time-for-audio-issue");
+                throw;
             }
 
             return Ok();

@@ -13,8 +13,11 @@ public class ExamTestTests
     private static object Answer(int answerId, int taskType, string text) =>
         new { AnswerId = answerId, HtmlText = JsonSerializer.Serialize(new { TaskType = new { Code = taskType }, Text = text }) };
 
-    private static async Task<JsonElement> SaveAnswer(StationHost station, object answer) =>
-        JsonDocument.Parse(await (await station.PutJsonAsync(E + "saveanswer", answer)).Content.ReadAsStringAsync()).RootElement;
+    private static async Task<(HttpStatusCode, string)> SaveAnswer(StationHost station, object answer)
+    {
+        var response = await station.PutJsonAsync(E + "saveanswer", answer);
+        return (response.StatusCode, await response.Content.ReadAsStringAsync());
+    }
 
     [Fact]
     public async Task ParticipantTakesTheExamFromVariantToFinish()
@@ -42,8 +45,8 @@ public class ExamTestTests
         Assert.Equal("[5]", work.GetProperty("Warnings").GetRawText());
         Assert.Equal(60, work.GetProperty("TestSettings").GetProperty("Duration").GetInt32());
 
-        Assert.Equal(200, (await SaveAnswer(station, Answer(answers[0], 1, "42"))).GetProperty("StatusCode").GetInt32());
-        Assert.Equal(answers[1].ToString(), (await SaveAnswer(station, Answer(answers[1], 11, "voice"))).GetProperty("ReasonPhrase").GetString());
+        Assert.Equal((HttpStatusCode.OK, answers[0].ToString()), await SaveAnswer(station, Answer(answers[0], 1, "42")));
+        Assert.Equal((HttpStatusCode.OK, answers[1].ToString()), await SaveAnswer(station, Answer(answers[1], 11, "voice")));
         var several = new FormUrlEncodedContent(new Dictionary<string, string>
         {
             ["answers[0].AnswerId"] = answers[0].ToString(), ["answers[0].HtmlText"] = "{\"Text\":\"43\"}"
@@ -79,7 +82,9 @@ public class ExamTestTests
             $"api/participantlogin/getsubjecttestid/{examId}")}")).GetProperty("ResultCode").GetString());
 
         await station.UploadAsync("api/import/specification?examDate=2026-12-20", Archives.SpecificationArchive(Archives.Specification()));
-        Assert.Equal("Не загружена текущая работа!", (await SaveAnswer(station, Answer(1, 1, "x"))).GetProperty("ReasonPhrase").GetString());
+        Assert.Equal((HttpStatusCode.BadRequest, "Не загружена текущая работа!"), await SaveAnswer(station, Answer(1, 1, "x")));
+        var subjectTest = await station.Client.GetAsync(E + "examwork/participantTest/subjecttest");
+        Assert.Equal((HttpStatusCode.BadRequest, "Participant not found"), (subjectTest.StatusCode, await subjectTest.Content.ReadAsStringAsync()));
 
         var workId = await station.StartWorkAsync(examId, "p1");
         var subjectTestId = await station.Client.GetStringAsync($"api/participantlogin/getsubjecttestid/{examId}");
@@ -88,9 +93,7 @@ public class ExamTestTests
         Assert.Equal(workId, resolved.GetProperty("ExamWorkId").GetInt32());
 
         await station.Client.GetStringAsync($"{E}examwork/{workId}");
-        var outside = await SaveAnswer(station, Answer(999, 1, "x"));
-        Assert.Equal(400, outside.GetProperty("StatusCode").GetInt32());
-        Assert.Equal("Запрещено отвечать на вопросы не входящие в текущую работу!", outside.GetProperty("ReasonPhrase").GetString());
+        Assert.Equal((HttpStatusCode.BadRequest, "Запрещено отвечать на вопросы не входящие в текущую работу!"), await SaveAnswer(station, Answer(999, 1, "x")));
 
         await station.Client.GetAsync($"{E}examwork/timepassed/{workId}");
         Assert.Equal(11L, station.Sql("SELECT Status FROM ExamWorks WHERE Id = @workId", new { workId }));
@@ -116,6 +119,7 @@ public class ExamTestTests
         Assert.Equal("ok", await Blank(""));
         Assert.Equal("ok", await Blank("2280000000011"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("228000000001"));
+        Assert.Equal("Неверный штрих-код бланка", await Blank(" 228000000001"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("2280000000012"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("2210000000018"));
         Assert.Equal("Номер штрих-кода введён ранее", await Blank("2280000000011"));
@@ -159,6 +163,10 @@ public class ExamTestTests
         await RunJobAsync(paused - 10, running);
         Assert.Equal(paused, Remaining(running));
 
+        // only a signed-in user clears the durations
+        await station.PostJsonAsync(E + "clearexamduration", new { });
+        Assert.Equal(2L, station.Sql("SELECT count(*) FROM ExamDurations"));
+        await station.LoginAsync("tech", "tech1", "techspec");
         await station.PostJsonAsync(E + "clearexamduration", new { });
         Assert.Equal(0L, station.Sql("SELECT count(*) FROM ExamDurations"));
     }

@@ -61,6 +61,9 @@ public class FilesTests
         var tail = await GetRange(station, F + id, 7, null);
         Assert.Equal(HttpStatusCode.PartialContent, tail.StatusCode);
         Assert.Equal("789", await tail.Content.ReadAsStringAsync());
+        Assert.Equal("789", await (await GetRange(station, F + id, null, 3)).Content.ReadAsStringAsync());
+        var beyond = await GetRange(station, F + id, 2, 99);
+        Assert.Equal(("23456789", "bytes 2-9/10"), (await beyond.Content.ReadAsStringAsync(), beyond.Content.Headers.ContentRange.ToString()));
 
         // an open range from the start answers the first half
         var head = await GetRange(station, F + id, 0, null);
@@ -81,7 +84,7 @@ public class FilesTests
         Assert.Contains("<a href=\"../../api/files/500.zip/data/ext\" title=\"Архив &quot;data&quot;\" onclick=\"event.preventDefault(); " +
             "fetch('../../api/files/500.zip/data/ext')", html);
         Assert.Contains("<a href=\"../../api/files/501.pdf/download\" title=\"Документ\" onclick=", html);
-        Assert.Equal(HttpStatusCode.InternalServerError, (await station.Client.GetAsync("api/kimtemplate/999")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await station.Client.GetAsync("api/kimtemplate/999")).StatusCode);
 
         var text = await station.Client.GetAsync(F + "text/102");
         Assert.Equal("<p>Скажите [номер_КИМ]</p>", await text.Content.ReadAsStringAsync());
