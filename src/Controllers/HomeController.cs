@@ -16,20 +16,17 @@ namespace WELSAREX.Web.SelfHosted.Controllers
         [Route("home")]
         public IActionResult Index()
         {
-            // Response.Redirect does not stop the action. The checks go on, and a later matching
-            // role overwrites the Location header, so the last matching role wins. The view is
-            // still rendered into the response.
             if(this.User.IsInRole("selvotor"))
-                Response.Redirect("/selvotor/participantTest");
+                return Redirect("/selvotor/participantTest");
             
             if (this.User.IsInRole("coordinator"))
-                Response.Redirect("/coordinator/students");
+                return Redirect("/coordinator/students");
 
             if(this.User.IsInRole("organizator"))
-                Response.Redirect("/organizator");
+                return Redirect("/organizator");
 
             if(this.User.IsInRole("ugnik"))
-                Response.Redirect("/ugnik");
+                return Redirect("/ugnik");
 
             var viewModel = new HomeViewModel
             {

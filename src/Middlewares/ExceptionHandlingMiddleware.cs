@@ -34,7 +34,7 @@ namespace WELSAREX.Web.SelfHosted.Middlewares
                     await _next(context);
                     successful = true;
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!context.Response.HasStarted)
                 {
                     retryCount++;
                     

@@ -86,7 +86,7 @@ namespace WELSAREX.Web.SelfHosted.Models
                 new SelectListItem { Text = "Ж", Value = bool.TrueString, Selected = CurrentSexValue}
             };
 
-            return new SelectList(items, "Value", "Text");
+            return new SelectList(items, "Value", "Text", CurrentSexValue.ToString());
         }
     }
 

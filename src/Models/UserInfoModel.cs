@@ -122,7 +122,7 @@ namespace WELSAREX.Web.SelfHosted.Models
                 new SelectListItem { Text = "Женский", Value = bool.TrueString, Selected = CurrentSexValue}
             };
 
-            return new SelectList(items, "Value", "Text");
+            return new SelectList(items, "Value", "Text", CurrentSexValue.ToString());
         }
     }
 }

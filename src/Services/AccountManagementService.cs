@@ -12,6 +12,8 @@ namespace WELSAREX.Web.SelfHosted.Services
         {
             IdentityUserManager userManager = IdentityUserManager.Create();
             Identity.User user = userManager.FindByNameAsync(username).Result;
+            if (user == null || !userManager.CheckPasswordAsync(user, password).Result)
+                return;
 
             AuthenticateByLogin(user, context);
         }
@@ -40,13 +42,13 @@ namespace WELSAREX.Web.SelfHosted.Services
                 claims,
                 "ApplicationCookie",
                 "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name",
-                "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name"
+                "http://schemas.microsoft.com/ws/2008/06/identity/claims/role"
             );
 
             context.SignInAsync(
                 CookieAuthenticationDefaults.AuthenticationScheme,
                 new ClaimsPrincipal(id)
-            );
+            ).Wait();
         }
     }
 }

@@ -10,7 +10,7 @@ namespace WELSAREX.Web.SelfHosted.Services
         public override Encoding GetEncoding(int codepage)
         {
             if (codepage == System.Globalization.CultureInfo.CurrentCulture.TextInfo.OEMCodePage) // e.g. 852 = Central European
-                return Encoding.GetEncoding(codepage);
+                return CodePagesEncodingProvider.Instance.GetEncoding(codepage);
             
             // return null if the encoding was not handled
             return null;

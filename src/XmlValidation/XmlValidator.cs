@@ -36,6 +36,8 @@ namespace WELSAREX.Web.SelfHosted.XmlValidation
                         xDocument.Validate(schemaSet, (o, e) =>
                         {
                             string str = e.Message;
+                            if (e.Severity == XmlSeverityType.Error)
+                                throw new XmlSchemaValidationException(str, e.Exception);
                         }, true);
                     }
                 }

@@ -60,8 +60,9 @@ public static class Archives
         Add(e, "pl_StationWorkers.xml", new pl_StationWorkers { Id = 1, OOId = 1, PositionId = 1, UserInfoId = 3 });
         Add(e, "main_Subjects.xml", new main_Subjects { Id = 1, Code = SubjectCode, Name = "Информатика" });
         Add(e, "main_SubjectExams.xml", new main_SubjectExams { Id = 1, Code = SubjectCode, Name = "Информатика", SubjectId = 1 });
-        Add(e, "main_Test.xml", new main_Test { Id = 1, Name = "Информатика, 11 класс", Description = "Компьютерная форма", Duration = 60 });
-        Add(e, "main_SubjectTests.xml", new main_SubjectTests { Id = 1, TestId = 1, SubjectExamsId = 1, ParallelId = 1 });
+        Add(e, "kim_HtmlXmlText.xml", new kim_HtmlXmlText { Id = 7, Html = "<p>Инструкция</p>" });
+        Add(e, "main_Test.xml", new main_Test { Id = 1, HtmlTextId = 7, Name = "Информатика, 11 класс", Description = "Компьютерная форма", Duration = 60 });
+        Add(e, "main_SubjectTests.xml", new main_SubjectTests { Id = 1, HtmlTextId = 7, TestId = 1, SubjectExamsId = 1, ParallelId = 1 });
         Add(e, "sh_ExamDays.xml", new sh_ExamDays { Id = 1, SubjectTestId = 1 });
         Add(e, "sh_ExamDayPeriods.xml", new sh_ExamDayPeriods { Id = 5, ExamDayId = 1 });
         Add(e, "koge_PPEExams.xml", new koge_PPEExams { Id = 1, PPEID = 1, ExamSheduleID = 1, ActivationCodeID = 1, PpeExamGuid = Guid.Parse("22222222-2222-2222-2222-222222222222") });

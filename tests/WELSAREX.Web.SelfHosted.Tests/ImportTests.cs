@@ -21,6 +21,8 @@ public class ImportTests
             Assert.Equal(1L, station.Sql("SELECT count(*) FROM koge_WorkerOnExam"));
         }
 
+        Assert.Equal("<p>Инструкция</p>", station.Sql("SELECT h.Html FROM main_SubjectTests s JOIN kim_HtmlXmlText h ON h.Id = s.HtmlTextId"));
+
         Assert.Equal("p1,p2,tech", station.Sql("SELECT group_concat(UserName) FROM (SELECT UserName FROM AspNetUsers WHERE UserName <> 'selvotor' ORDER BY UserName)"));
         Assert.Equal("techspec", station.Sql(@"SELECT r.Name FROM AspNetUsers u JOIN AspNetUserRoles ur ON ur.UserId = u.Id
             JOIN AspNetRoles r ON r.Id = ur.RoleId WHERE u.UserName = 'tech'"));

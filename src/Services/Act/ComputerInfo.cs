@@ -39,7 +39,7 @@ namespace WELSAREX.Web.SelfHosted.Services.Act
         
         /// <summary>
         /// Reads Linux proc and os-release files; a missing cpuinfo or os-release throws out of
-        /// this method, while the RAM and ROM steps swallow their own errors.
+        /// this method, while the RAM and free memory steps swallow their own errors.
         /// </summary>
         public void GatherSystemInfo()
         {
@@ -91,13 +91,13 @@ namespace WELSAREX.Web.SelfHosted.Services.Act
                 Console.WriteLine("Error getting RAM size: " + ex.Message);
             }
             
-            // ROM
+            // Free physical memory, MB
             try
             {   
                 var startInfo = new ProcessStartInfo
                 {
                     FileName = "/bin/bash",
-                    Arguments = "-c \"lscpu | grep 'ROM' | awk '{ print $2 }'\"",
+                    Arguments = "-c \"awk '/^MemAvailable:/ { print int($2 / 1024) }' /proc/meminfo\"",
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
@@ -115,7 +115,7 @@ namespace WELSAREX.Web.SelfHosted.Services.Act
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Error getting ROM size: " + ex.Message);
+                Console.WriteLine("Error getting free physical memory: " + ex.Message);
             }
             
             // Core count
@@ -224,8 +224,8 @@ namespace WELSAREX.Web.SelfHosted.Services.Act
             try
             {
                 // Query WMI for the specific property
-                var searcher = new ManagementObjectSearcher($"SELECT {propertyName} FROM {className}");
-                var collection = searcher.Get();
+                using var searcher = new ManagementObjectSearcher($"SELECT {propertyName} FROM {className}");
+                using var collection = searcher.Get();
 
                 foreach (var managementBaseObject in collection)
                 {

@@ -563,7 +563,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
         /// <summary>
         /// Builds the subject, test and schedule chain in dependency order: subjects, then subject
-        /// exams, tests, subject tests and the schedule. Planning on the first schedule date is
+        /// exams, HTML texts, tests, subject tests and the schedule. Planning on the first schedule date is
         /// then deleted before PPE exams are inserted.
         /// </summary>
         private void UploadKoge_PPEExams()
@@ -571,6 +571,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             UploadMain_Subjects();
             UploadMain_SubjectExams();
+            UploadKim_HtmlXmlText();
             UploadMain_Test();
             UploadMain_SubjectTests();
             var sheduledOn = UploadSh_ExamShedule();
