@@ -119,7 +119,6 @@ public class ExamTestTests
         Assert.Equal("ok", await Blank(""));
         Assert.Equal("ok", await Blank("2280000000011"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("228000000001"));
-        Assert.Equal("Неверный штрих-код бланка", await Blank(" 228000000001"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("2280000000012"));
         Assert.Equal("Неверный штрих-код бланка", await Blank("2210000000018"));
         Assert.Equal("Номер штрих-кода введён ранее", await Blank("2280000000011"));

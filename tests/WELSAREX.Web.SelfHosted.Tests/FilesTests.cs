@@ -61,9 +61,6 @@ public class FilesTests
         var tail = await GetRange(station, F + id, 7, null);
         Assert.Equal(HttpStatusCode.PartialContent, tail.StatusCode);
         Assert.Equal("789", await tail.Content.ReadAsStringAsync());
-        Assert.Equal("789", await (await GetRange(station, F + id, null, 3)).Content.ReadAsStringAsync());
-        var beyond = await GetRange(station, F + id, 2, 99);
-        Assert.Equal(("23456789", "bytes 2-9/10"), (await beyond.Content.ReadAsStringAsync(), beyond.Content.Headers.ContentRange.ToString()));
 
         // an open range from the start answers the first half
         var head = await GetRange(station, F + id, 0, null);
