@@ -410,7 +410,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         [HttpPut]
         [AllowAnonymous]
         [Route("api/exam/test/saveanswers")]
-        public void SaveAnswers(MyClass[] answers, string registrationCode)
+        public void SaveAnswers(ParticipantAnswer[] answers, string registrationCode)
         {
             _examTestRepository.SaveAnswers(registrationCode, answers);
         }
@@ -420,7 +420,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         /// </summary>
         [Route("api/exam/test/saveanswer")]
         [HttpPut]
-        public IActionResult SaveAnswer([FromBody] MyClass ans)
+        public IActionResult SaveAnswer([FromBody] ParticipantAnswer ans)
         {
             HttpResponseMessage rm;
             try
@@ -445,7 +445,7 @@ namespace WELSAREX.Web.SelfHosted.Api
 
                 if (ans.Answers == null && ans.HtmlText != null)
                 {
-                    ans.Answers = JsonConvert.DeserializeObject<Answers1>(ans.HtmlText);
+                    ans.Answers = JsonConvert.DeserializeObject<AnswerContent>(ans.HtmlText);
                 }
                 if (ans.Answers != null && ans.Answers.TaskType.Code == 11)
                 {

@@ -240,7 +240,7 @@ public class ExamTestRepository : IExamTestRepository
     /// <summary>
     /// Ответы идущей работы участника, чей номер КИМ (регистрационный код) передан
     /// </summary>
-    public void SaveAnswers(string registrationCode, MyClass[] answers)
+    public void SaveAnswers(string registrationCode, ParticipantAnswer[] answers)
     {
         var participantId = _db.QueryFirstOrDefault<int?>(@"
             SELECT w.ParticipantId FROM ExamWorks w JOIN pl_ParticipantTests t ON t.Id = w.ParticipantTestId
@@ -258,7 +258,7 @@ public class ExamTestRepository : IExamTestRepository
     /// Записывает ответ в незавершённую работу участника; Id ответа или null, если такого ответа у него нет.
     /// Ответ на задание с файлом несёт Id загруженного файла в поле FileId.
     /// </summary>
-    public int? SaveAnswer(int participantId, MyClass answer)
+    public int? SaveAnswer(int participantId, ParticipantAnswer answer)
     {
         return _db.QueryFirstOrDefault<int?>(@"
             UPDATE ExamWorkAnswers SET Answer = @content, Changed = @now,
@@ -269,7 +269,7 @@ public class ExamTestRepository : IExamTestRepository
             new { participantId, answer.AnswerId, content = answer.HtmlText ?? JsonSerializer.Serialize(answer.Answers), now = DateTime.UtcNow });
     }
 
-    public int? UpdateAnswer(int participantId, MyClass answer)
+    public int? UpdateAnswer(int participantId, ParticipantAnswer answer)
     {
         return SaveAnswer(participantId, answer);
     }

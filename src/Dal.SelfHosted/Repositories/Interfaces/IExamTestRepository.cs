@@ -30,9 +30,9 @@ public interface IExamTestRepository
     void SaveComplectName(long examWorkId, string complectName);
     List<string> GetExamWorkBlanks(long examWorkId);
     void NewBlank(long examWorkId, string blankNumber);
-    void SaveAnswers(string registrationCode, MyClass[] answers);
-    int? SaveAnswer(int participantId, MyClass answer);
-    int? UpdateAnswer(int participantId, MyClass answer);
+    void SaveAnswers(string registrationCode, ParticipantAnswer[] answers);
+    int? SaveAnswer(int participantId, ParticipantAnswer answer);
+    int? UpdateAnswer(int participantId, ParticipantAnswer answer);
     void CreateCheckSum(CheckSum model);
     void CreateExamDuration(int examWorkId);
     void ClearExamDuration();

@@ -3,17 +3,17 @@ namespace WELSAREX.Models.SelfHosted;
 /// <summary>
 /// Ответ участника на задание работы
 /// </summary>
-public class MyClass
+public class ParticipantAnswer
 {
     public int AnswerId { get; set; }
     public string HtmlText { get; set; }
-    public Answers1 Answers { get; set; }
+    public AnswerContent Answers { get; set; }
 }
 
 /// <summary>
 /// Ответ, разобранный по типу задания
 /// </summary>
-public class Answers1
+public class AnswerContent
 {
     public TaskType TaskType { get; set; }
 }
