@@ -114,7 +114,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 model.HasNextExamPart = model.Tasks.Select(x => x.IsVoice).Distinct().Count() > 1 && !model.Info.FirstPartFinished;
                 model.TotalVoiceTasksCount = _examResultsRepository.GetVoiceTasksCount(id);
 
-                GetTotalTasksCount(model);
+                SetTotalTasksCount(model);
 
 
                 return model;
@@ -126,7 +126,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             }
         }
 
-        private void GetTotalTasksCount(ExamResultsViewModel model)
+        private void SetTotalTasksCount(ExamResultsViewModel model)
         {
             //Исключаем задания из групп, группу будем считать за одно задание
             //Соответственно, считаем количество других заданий, и вычисляем количество заданий в группах

@@ -301,12 +301,12 @@ public class KogeDataUploadDal
         return Insert("INSERT INTO main_SubjectExams (Code, Name, GroupId, SubjectId) VALUES (@Code, @Name, @GroupId, @SubjectId)", item);
     }
 
-    public int UploadPlcStationWorkers(plc_SWorkerPositions item)
+    public int UploadPlcSWorkerPositions(plc_SWorkerPositions item)
     {
         return Insert("INSERT INTO plc_SWorkerPositions (Name) VALUES (@Name)", item);
     }
 
-    public int UploadPltationWorkers(pl_StationWorkers item)
+    public int UploadPlStationWorkers(pl_StationWorkers item)
     {
         return Insert("INSERT INTO pl_StationWorkers (OOId, PositionId, UserInfoId) VALUES (@OOId, @PositionId, @UserInfoId)", item);
     }

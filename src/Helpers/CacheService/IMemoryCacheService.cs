@@ -47,8 +47,8 @@ namespace WELSAREX.Web.SelfHosted.Helpers.CacheService
         /// <summary>
         /// Set parallelId
         /// </summary>
-        /// <param name="participantId"></param>
-        void SetParallelId(int participantId);
+        /// <param name="parallelId"></param>
+        void SetParallelId(int parallelId);
 
         /// <summary>
         /// Get login

@@ -32,7 +32,7 @@ namespace WELSAREX.Web.SelfHosted.Helpers.CacheService
 
         public int? GetParallelId() => Get<int?>(CacheConstants.ParallelId);
 
-        public void SetParallelId(int participantId) => Set(CacheConstants.ParallelId, participantId);
+        public void SetParallelId(int parallelId) => Set(CacheConstants.ParallelId, parallelId);
 
         public string GetLogin() => Get<string>(CacheConstants.Login);
 

@@ -906,7 +906,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var position in positions)
             {
-                var positionId = _kogeDataUploadDal.UploadPlcStationWorkers(position);
+                var positionId = _kogeDataUploadDal.UploadPlcSWorkerPositions(position);
                 _sWorkerPositionsIdDictionary.Add(position.Id, positionId);
             }
 
@@ -926,7 +926,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 var wId = _userInfoIdDictionary[worker.UserInfoId];
                 worker.UserInfoId = wId;
 
-                var plStationWorkersId = _kogeDataUploadDal.UploadPltationWorkers(worker);
+                var plStationWorkersId = _kogeDataUploadDal.UploadPlStationWorkers(worker);
                 _plStationWorkersIdDictionary.Add(worker.Id, plStationWorkersId);
             }
         }
