@@ -227,10 +227,10 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                     // positioned at zero.
                     byte[] kimFileData = ReadFully(ms);
 
-                    using (MemoryStream ms2 = new MemoryStream(kimFileData))
+                    using (MemoryStream metadataStream = new MemoryStream(kimFileData))
                     {
                         kimFileData = null;
-                        XDocument kimFileXml = XDocument.Load(ms2);
+                        XDocument kimFileXml = XDocument.Load(metadataStream);
 
                         md5KimChecksum = kimFileXml.Root.Element("KimMd5")?.Value;
                         var kimLoadDate = kimFileXml.Root.Element("KimLoadDate")?.Value;
@@ -348,26 +348,21 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (item.WorkerPasswordID.HasValue)
                 {
-                    var groupKey = _kogeActivationCodesIdDictionary[item.WorkerPasswordID.Value];
-                    item.WorkerPasswordID = groupKey;
+                    item.WorkerPasswordID = _kogeActivationCodesIdDictionary[item.WorkerPasswordID.Value];
                 }
 
                 if (item.AuditoriumID.HasValue)
                 {
-                    var auditoriumID = _kogeAuditoriumsIdDictionary[item.AuditoriumID.Value];
-                    item.AuditoriumID = auditoriumID;
+                    item.AuditoriumID = _kogeAuditoriumsIdDictionary[item.AuditoriumID.Value];
                 }
 
-                var ppeExamsID = _kogePPEExamsIdDictionary[item.PPEExamsID];
-                item.PPEExamsID = ppeExamsID;
+                item.PPEExamsID = _kogePPEExamsIdDictionary[item.PPEExamsID];
 
-                var stationWorkerID = _plStationWorkersIdDictionary[item.StationWorkerID];
-                item.StationWorkerID = stationWorkerID;
+                item.StationWorkerID = _plStationWorkersIdDictionary[item.StationWorkerID];
 
-                var sWorkerPositionID = _sWorkerPositionsIdDictionary[item.SWorkerPositionID];
-                item.SWorkerPositionID = sWorkerPositionID;
+                item.SWorkerPositionID = _sWorkerPositionsIdDictionary[item.SWorkerPositionID];
 
-                var retVal = _kogeDataUploadDal.UploadKogeWorkerOnExam(item);
+                _kogeDataUploadDal.UploadKogeWorkerOnExam(item);
             }
         }
 
@@ -384,20 +379,16 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (item.ParticipantPasswordID.HasValue)
                 {
-                    var groupKey = _kogeActivationCodesIdDictionary[item.ParticipantPasswordID.Value];
-                    item.ParticipantPasswordID = groupKey;
+                    item.ParticipantPasswordID = _kogeActivationCodesIdDictionary[item.ParticipantPasswordID.Value];
                 }
 
-                var auditoriumID = _kogeAuditoriumsIdDictionary[item.AuditoriumID];
-                item.AuditoriumID = auditoriumID;
+                item.AuditoriumID = _kogeAuditoriumsIdDictionary[item.AuditoriumID];
 
-                var ppeExamsID = _kogePPEExamsIdDictionary[item.PPEExamsID];
-                item.PPEExamsID = ppeExamsID;
+                item.PPEExamsID = _kogePPEExamsIdDictionary[item.PPEExamsID];
 
-                var participantTestID = _plParticipantsTestsIdDictionary[item.ParticipantTestID];
-                item.ParticipantTestID = participantTestID;
+                item.ParticipantTestID = _plParticipantsTestsIdDictionary[item.ParticipantTestID];
 
-                var retVal = _kogeDataUploadDal.UploadKogeParticipantsExamPlaces(item);
+                _kogeDataUploadDal.UploadKogeParticipantsExamPlaces(item);
             }
         }
 
@@ -411,11 +402,9 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var pTest in pTests)
             {
-                var participantId = _plParticipantsIdDictionary[pTest.ParticipantId];
-                pTest.ParticipantId = participantId;
+                pTest.ParticipantId = _plParticipantsIdDictionary[pTest.ParticipantId];
 
-                var sheduleId = _shExamSheduleIdDictionary[pTest.SheduleId];
-                pTest.SheduleId = sheduleId;
+                pTest.SheduleId = _shExamSheduleIdDictionary[pTest.SheduleId];
 
                 if (string.IsNullOrEmpty(pTest.KimNumber))
                     pTest.KimNumber = KimHelper.GetKimNumberById(pTest.Id);
@@ -519,11 +508,9 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var participant in participants)
             {
-                var oo = _ooIdDictionary[participant.OOId];
-                participant.OOId = oo;
+                participant.OOId = _ooIdDictionary[participant.OOId];
 
-                var classInt = _plClassesIdDictionary[participant.ClassId];
-                participant.ClassId = classInt;
+                participant.ClassId = _plClassesIdDictionary[participant.ClassId];
 
                 int currentId = participant.Id;
 
@@ -550,11 +537,9 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 // an archive id.
                 @class.OOBuildingId = null;
 
-                var oo = _ooIdDictionary[@class.OOId];
-                @class.OOId = oo;
+                @class.OOId = _ooIdDictionary[@class.OOId];
 
-                var parallelInt = _parallelIdDictionary[@class.ParallelId];
-                @class.ParallelId = parallelInt;
+                @class.ParallelId = _parallelIdDictionary[@class.ParallelId];
 
                 var retVal = _kogeDataUploadDal.UploadPlClasses(@class);
                 _plClassesIdDictionary.Add(@class.Id, retVal);
@@ -581,18 +566,15 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var item in ppeExams)
             {
-                var ppeId = _kogePPEIdDictionary[item.PPEID];
-                item.PPEID = ppeId;
+                item.PPEID = _kogePPEIdDictionary[item.PPEID];
                 // The creation time is the local import time, not the value from the archive.
                 item.CreatedDate = DateTime.Now;
 
-                var examSheduleId = _shExamSheduleIdDictionary[item.ExamSheduleID];
-                item.ExamSheduleID = examSheduleId;
+                item.ExamSheduleID = _shExamSheduleIdDictionary[item.ExamSheduleID];
 
                 if (item.ActivationCodeID.HasValue)
                 {
-                    var activationCodeId = _kogeActivationCodesIdDictionary[item.ActivationCodeID.Value];
-                    item.ActivationCodeID = activationCodeId;
+                    item.ActivationCodeID = _kogeActivationCodesIdDictionary[item.ActivationCodeID.Value];
                 }
 
                 var currentExamId = _kogeDataUploadDal.UploadKogePPEExam(item);
@@ -621,18 +603,18 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             var examShedule = (List<sh_ExamShedule>)GetList(typeof(List<sh_ExamShedule>), "sh_ExamShedule.xml");
 
-            foreach (var examShedul in examShedule)
+            foreach (var examSheduleItem in examShedule)
             {
-                var examDayPeriod = shExamDayPeriods.FirstOrDefault(x => x.Id == examShedul.ExamDayPeriodId);
+                var examDayPeriod = shExamDayPeriods.FirstOrDefault(x => x.Id == examSheduleItem.ExamDayPeriodId);
                 if (examDayPeriod == null)
-                    throw new ArgumentException($"Некорректная рассадка: не удалось найти период для расписания {examShedul.Id}");
+                    throw new ArgumentException($"Некорректная рассадка: не удалось найти период для расписания {examSheduleItem.Id}");
 
                 var examDay = shExamDays.FirstOrDefault(x => x.Id == examDayPeriod.ExamDayId);
                 if (examDay == null)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти день для периода {examDayPeriod.Id}");
 
                 // Looked up with the archive period id; the lookups above also use archive ids.
-                examShedul.ExamDayPeriodId = examDayPeriodsIdDictionary[examShedul.ExamDayPeriodId];
+                examSheduleItem.ExamDayPeriodId = examDayPeriodsIdDictionary[examSheduleItem.ExamDayPeriodId];
 
                 var subjectExamsId = mSubjectTests.FirstOrDefault(x => x.Id == examDay.SubjectTestId)?.SubjectExamsId;
                 if (!subjectExamsId.HasValue)
@@ -642,9 +624,9 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 if (msubjectExam == null)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти subjectExam {subjectExamsId}");
 
-                var examSheduleId = _kogeDataUploadDal.UploadShExamShedule(examShedul, examShedul.Date, msubjectExam.Code);
+                var examSheduleId = _kogeDataUploadDal.UploadShExamShedule(examSheduleItem, examSheduleItem.Date, msubjectExam.Code);
 
-                _shExamSheduleIdDictionary.Add(examShedul.Id, examSheduleId);
+                _shExamSheduleIdDictionary.Add(examSheduleItem.Id, examSheduleId);
             }
 
             return examShedule.First().Date;
@@ -687,8 +669,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
                 if (!date.HasValue)
                     throw new ArgumentException($"Некорректная рассадка: не удалось найти расписание для дня {correspondingExamDay.Id}");
 
-                var examDayId = examDaysIdDictionary[examDayPeriod.ExamDayId];
-                examDayPeriod.ExamDayId = examDayId;
+                examDayPeriod.ExamDayId = examDaysIdDictionary[examDayPeriod.ExamDayId];
 
                 var examDayPeriodId = _kogeDataUploadDal.UploadShExamDayPeriods(examDayPeriod, date.Value, msubjectExam.Code);
                 retVal.Add(examDayPeriod.Id, examDayPeriodId);
@@ -754,20 +735,16 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (subjectTest.HtmlTextId.HasValue)
                 {
-                    var htmlTextId = _kimHtmlXmlTextIdDictionary[subjectTest.HtmlTextId.Value];
-                    subjectTest.HtmlTextId = htmlTextId;
+                    subjectTest.HtmlTextId = _kimHtmlXmlTextIdDictionary[subjectTest.HtmlTextId.Value];
                 }
 
-                var testId = _mainTestIdDictionary[subjectTest.TestId];
-                subjectTest.TestId = testId;
+                subjectTest.TestId = _mainTestIdDictionary[subjectTest.TestId];
 
-                var subjectExamsId = _mainSubjectExamsIdDictionary[subjectTest.SubjectExamsId];
-                subjectTest.SubjectExamsId = subjectExamsId;
+                subjectTest.SubjectExamsId = _mainSubjectExamsIdDictionary[subjectTest.SubjectExamsId];
 
                 if (subjectTest.ParallelId.HasValue)
                 {
-                    var parallelId = _parallelIdDictionary[subjectTest.ParallelId.Value];
-                    subjectTest.ParallelId = parallelId;
+                    subjectTest.ParallelId = _parallelIdDictionary[subjectTest.ParallelId.Value];
                 }
 
                 var mSubjectTestsId = _kogeDataUploadDal.UploadMainSubjectTests(subjectTest, examShedule.Date, mSubjectExams.Code);
@@ -826,12 +803,11 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (test.HtmlTextId.HasValue)
                 {
-                    var htmlTextId = _kimHtmlXmlTextIdDictionary[test.HtmlTextId.Value];
-                    test.HtmlTextId = htmlTextId;
+                    test.HtmlTextId = _kimHtmlXmlTextIdDictionary[test.HtmlTextId.Value];
                 }
 
-                var mTestpId = _kogeDataUploadDal.UploadMainTest(test);
-                _mainTestIdDictionary.Add(test.Id, mTestpId);
+                var mainTestId = _kogeDataUploadDal.UploadMainTest(test);
+                _mainTestIdDictionary.Add(test.Id, mainTestId);
             }
         }
 
@@ -847,8 +823,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (text.ParentId.HasValue)
                 {
-                    var tParentId = _kimHtmlXmlTextIdDictionary[text.ParentId.Value];
-                    text.ParentId = tParentId;
+                    text.ParentId = _kimHtmlXmlTextIdDictionary[text.ParentId.Value];
                 }
 
                 var currHtmlXmlTextId = _kogeDataUploadDal.UploadKimHtmlXmlText(text);
@@ -881,14 +856,12 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
                 if (item.GroupId.HasValue)
                 {
-                    var groupIdInt = _mainSubjectExamsIdDictionary[item.GroupId.Value];
-                    item.GroupId = groupIdInt;
+                    item.GroupId = _mainSubjectExamsIdDictionary[item.GroupId.Value];
                 }
 
                 if (item.SubjectId.HasValue)
                 {
-                    var subjectIdInt = _mainSubjectsIdDictionary[item.SubjectId.Value];
-                    item.SubjectId = subjectIdInt;
+                    item.SubjectId = _mainSubjectsIdDictionary[item.SubjectId.Value];
                 }
 
                 var mainSubjectExamsId = _kogeDataUploadDal.UploadMainSubjectExams(item);
@@ -916,15 +889,12 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
             {
                 if (worker.OOId.HasValue)
                 {
-                    var ooId = _ooIdDictionary[worker.OOId.Value];
-                    worker.OOId = ooId;
+                    worker.OOId = _ooIdDictionary[worker.OOId.Value];
                 }
 
-                var pos = _sWorkerPositionsIdDictionary[worker.PositionId];
-                worker.PositionId = pos;
+                worker.PositionId = _sWorkerPositionsIdDictionary[worker.PositionId];
 
-                var wId = _userInfoIdDictionary[worker.UserInfoId];
-                worker.UserInfoId = wId;
+                worker.UserInfoId = _userInfoIdDictionary[worker.UserInfoId];
 
                 var plStationWorkersId = _kogeDataUploadDal.UploadPlStationWorkers(worker);
                 _plStationWorkersIdDictionary.Add(worker.Id, plStationWorkersId);
@@ -968,8 +938,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var oo in oos)
             {
-                var msuId = msuDictionary[oo.MsuId];
-                oo.MsuId = msuId;
+                oo.MsuId = msuDictionary[oo.MsuId];
 
                 var ooId = _kogeDataUploadDal.UploadPlOO(oo);
                 _ooIdDictionary.Add(oo.Id, ooId);
@@ -981,8 +950,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             if (ppe.SchoolID.HasValue)
             {
-                var ooId = _ooIdDictionary[ppe.SchoolID.Value];
-                ppe.SchoolID = ooId;
+                ppe.SchoolID = _ooIdDictionary[ppe.SchoolID.Value];
             }
 
             var ppeId = _kogeDataUploadDal.UploadKogePPE(ppe);
@@ -992,8 +960,7 @@ namespace WELSAREX.Web.SelfHosted.Services.DataUploader
 
             foreach (var aud in auds)
             {
-                var ppePrevId = _kogePPEIdDictionary[aud.PPEID];
-                aud.PPEID = ppePrevId;
+                aud.PPEID = _kogePPEIdDictionary[aud.PPEID];
 
                 var audId = _kogeDataUploadDal.UploadKogeAuditoriums(aud);
                 _kogeAuditoriumsIdDictionary.Add(aud.Id, audId);
