@@ -59,7 +59,7 @@ namespace WELSAREX.Web.SelfHosted
 
         public static IHost BuildWebHost(string[] args)
         {
-			var Host = Microsoft.Extensions.Hosting.Host
+			return Host
 				 .CreateDefaultBuilder(args)
 				 .ConfigureWebHostDefaults(webBuilder =>
 				 {
@@ -89,8 +89,8 @@ namespace WELSAREX.Web.SelfHosted
            // Drops the default providers so that log output goes through NLog only.
            logging.ClearProviders();
 					logging.AddNLog();            // нужен вывод в nLog
-				});
-			return Host.Build();
+				})
+				.Build();
         }
 
 

@@ -100,10 +100,10 @@ namespace WELSAREX.Web.SelfHosted.Api
                 }
                     
 
-                var examName = _userInfoRepository.GetPreparedExamName((int)model.Info.PreparedExamId);
+                var examName = _userInfoRepository.GetPreparedExamName(model.Info.PreparedExamId);
                 model.Info.ExamName = examName.Name;
                 model.Info.Date = examName.ToString();
-                model.Info.ParticipantFio = _userInfoRepository.GetCurrentUserFullNameByPreparedExamId((int)model.Info.PreparedExamId);
+                model.Info.ParticipantFio = _userInfoRepository.GetCurrentUserFullNameByPreparedExamId(model.Info.PreparedExamId);
 
                 model.CountByStatus.Wrong = 0;
                 model.CountByStatus.Partly = 0;
@@ -210,10 +210,10 @@ namespace WELSAREX.Web.SelfHosted.Api
                 var info = _examResultsRepository.GetExamResultExportFileNameInfo(id);
                 var bytes = _resultExtractor.GetResultData(id);
                 var fileName = $"{info.PpeCode:0000}_{info.ExamDate:yyyy_MM_dd}_{info.SubjectCode:00}_{info.AuditoriumCode}_{info.PlaceRowNum}_{info.PlaceColNum}.dat";
-                var mainWin = ElectronSharp.API.Electron.WindowManager.BrowserWindows.Last();
+                var mainWin = Electron.WindowManager.BrowserWindows.Last();
                 var header = "Сохранить файл";
 
-                var path = ElectronSharp.API.Electron.Dialog.ShowSaveDialogAsync(mainWin, new SaveDialogOptions
+                var path = Electron.Dialog.ShowSaveDialogAsync(mainWin, new SaveDialogOptions
                 {
                     Title = header,
                     DefaultPath = fileName,
@@ -234,7 +234,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 LogService.Log.Info($"Экспорт результатов: {fileName}");
 
                 //открытие папки
-                await ElectronSharp.API.Electron.Shell.OpenPathAsync(directory);
+                await Electron.Shell.OpenPathAsync(directory);
                 return Ok();
             }
             catch (Exception ex)

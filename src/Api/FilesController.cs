@@ -65,17 +65,16 @@ namespace WELSAREX.Web.SelfHosted.Api
                 // a range without a start asks for the file's last To bytes; an end past the file stops at its last byte
                 var startBytes = byteRange.From ?? Math.Max(bytesSize - byteRange.To.Value, 0);
                 var toByte = (startBytes == 0 && !byteRange.To.HasValue) ? bytesSize / 2 : byteRange.From.HasValue ? Math.Min(byteRange.To ?? endBytes, endBytes) : endBytes;
-                var endBytes2 = toByte;
 
-                var returnBytes = new byte[endBytes2 - startBytes + 1];
-                if (startBytes > 0 || endBytes2 < endBytes)
+                var returnBytes = new byte[toByte - startBytes + 1];
+                if (startBytes > 0 || toByte < endBytes)
                 {
                     Array.Copy(content, startBytes, returnBytes, 0, returnBytes.Length);
                     content = returnBytes;
                     isPartial = true;
                 }
 
-                contentRange = new ContentRangeHeaderValue(startBytes, endBytes2, bytesSize);
+                contentRange = new ContentRangeHeaderValue(startBytes, toByte, bytesSize);
             }
             else
             {
@@ -129,9 +128,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 Properties = new[] { SaveDialogProperty.ShowOverwriteConfirmation }
             });
             ResourceHelper.UseWindowHelper(windowsTitle);
-            var result = await savePath;
-
-            var sendTo = result;
+            var sendTo = await savePath;
             if (string.IsNullOrEmpty(sendTo))
             {
                 return Ok();
@@ -171,7 +168,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             {
                 return new NotFoundResult();
             }
-            var result2 = GetFileResult(file.Data, file.Name, file.MimeType);
+            GetFileResult(file.Data, file.Name, file.MimeType);
             var sendTo = Path.Combine(path, Path.GetFileName(fileName) + ".zip");
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 

@@ -35,9 +35,8 @@ namespace WELSAREX.Web.SelfHosted.XmlValidation
                         // The final true adds schema info to the loaded nodes.
                         xDocument.Validate(schemaSet, (o, e) =>
                         {
-                            string str = e.Message;
                             if (e.Severity == XmlSeverityType.Error)
-                                throw new XmlSchemaValidationException(str, e.Exception);
+                                throw new XmlSchemaValidationException(e.Message, e.Exception);
                         }, true);
                     }
                 }
