@@ -85,15 +85,15 @@ namespace WELSAREX.Web.SelfHosted.Api
 
         private string UpdateHref(string htmlContent)
         {
-            string pattern = @"<a\s+href=""(../../api/files/(\d+)\.zip)/ext""\s+title=""([^""]+)"">(.*?)</a>";
-            string pattern2 = @"<a\s+href=""(../../api/files/(\d+)(?:\.\w+)?)/ext""\s+title=""([^""]+)"">(.*?)</a>";
+            string zipPattern = @"<a\s+href=""(../../api/files/(\d+)\.zip)/ext""\s+title=""([^""]+)"">(.*?)</a>";
+            string downloadPattern = @"<a\s+href=""(../../api/files/(\d+)(?:\.\w+)?)/ext""\s+title=""([^""]+)"">(.*?)</a>";
 
-            htmlContent = System.Text.RegularExpressions.Regex.Replace(htmlContent, pattern, (match) =>
+            htmlContent = Regex.Replace(htmlContent, zipPattern, (match) =>
             {
                 string fileId = match.Groups[2].Value;
                 string titleDecoded = HttpUtility.HtmlDecode(match.Groups[3].Value);
-                string titleSubstring = System.Text.RegularExpressions.Regex.Match(titleDecoded, "\"([^\"]+)\"").Success
-                    ? System.Text.RegularExpressions.Regex.Match(titleDecoded, "\"([^\"]+)\"").Groups[1].Value
+                string titleSubstring = Regex.Match(titleDecoded, "\"([^\"]+)\"").Success
+                    ? Regex.Match(titleDecoded, "\"([^\"]+)\"").Groups[1].Value
                     : titleDecoded;
 
                 string escapedTitle = titleSubstring.Replace("'", "\\'");
@@ -105,7 +105,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 return $"<a href=\"{match.Groups[1].Value}/{titleSubstring}/ext\" title=\"{match.Groups[3].Value}\" {onClick}>{match.Groups[4].Value}</a>";
             });
 
-            htmlContent = System.Text.RegularExpressions.Regex.Replace(htmlContent, pattern2, (match) =>
+            htmlContent = Regex.Replace(htmlContent, downloadPattern, (match) =>
             {
                 string hrefDownload = match.Groups[1].Value + "/download";
                 string onClick = $"onclick=\"event.preventDefault(); fetch('{hrefDownload}').then(response => {{" +

@@ -196,7 +196,7 @@ namespace WELSAREX.Web.SelfHosted.Api
         /// </summary>
         [Route("getauditoriumlistbypreparedexamid/{examId:int}")]
         [HttpGet]
-        public List<WELSAREX.Models.SelfHosted.Dto.CodeNamedDto<string>> GetAuditoriumListByPreparedExamId(int examId)
+        public List<CodeNamedDto<string>> GetAuditoriumListByPreparedExamId(int examId)
         {
             var auditoriumList = _userInfoRepository.GetAuditoriomListByPreparedExamId(examId);
 

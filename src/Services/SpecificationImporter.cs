@@ -32,7 +32,7 @@ namespace WELSAREX.Web.SelfHosted.Services
             if (xmlFile == null) throw new ApplicationException("xml файл не найден");
 
             var serializer = new XmlSerializer(typeof(SpecificationModel));
-            SpecificationModel obj = null;
+            SpecificationModel specification = null;
 
             using (var stream = new MemoryStream())
             {
@@ -40,10 +40,10 @@ namespace WELSAREX.Web.SelfHosted.Services
                 // Extract leaves the position at the end of the stream, so it is rewound before
                 // deserializing.
                 stream.Seek(0, SeekOrigin.Begin);
-                obj = (SpecificationModel)serializer.Deserialize(stream);
+                specification = (SpecificationModel)serializer.Deserialize(stream);
             }
 
-            var items = obj.Items.OfType<SpecificationModelKim_Files>().ToList();
+            var items = specification.Items.OfType<SpecificationModelKim_Files>().ToList();
 
             if (items.Any())
             {
@@ -52,12 +52,12 @@ namespace WELSAREX.Web.SelfHosted.Services
                     // Each task file must sit at "files/<Id>" with an exact, case-sensitive match,
                     // while the XML lookup above ignores case; one missing file aborts the whole
                     // import before anything is stored.
-                    var pdf = zipEntries.FirstOrDefault(x => x.FileName == $"files/{fileItem.Id}");
-                    if (pdf == null) throw new ApplicationException($"Не найден файл Id={fileItem.Id}");
+                    var fileEntry = zipEntries.FirstOrDefault(x => x.FileName == $"files/{fileItem.Id}");
+                    if (fileEntry == null) throw new ApplicationException($"Не найден файл Id={fileItem.Id}");
 
                     using (var stream = new MemoryStream())
                     {
-                        pdf.Extract(stream);
+                        fileEntry.Extract(stream);
                         fileItem.Data = stream.ToArray();
                         stream.SetLength(0);
                     }
@@ -66,7 +66,7 @@ namespace WELSAREX.Web.SelfHosted.Services
 
             // Task file bytes are loaded for every item before this call, so the whole package is
             // held in memory at once; the repository receives file contents, not zip entries.
-            _specificationUploadRepository.Run(obj, examDate);
+            _specificationUploadRepository.Run(specification, examDate);
 
             // Dropping the byte arrays, the list and the model after storing lets the large
             // buffers become collectable before unmanaged memory is trimmed.
@@ -76,8 +76,8 @@ namespace WELSAREX.Web.SelfHosted.Services
             }
 
             items.Clear();
-            obj.Items = null;
-            obj = null;
+            specification.Items = null;
+            specification = null;
             MemoryHelper.TrimUnmanagedMemory();
         }
 
@@ -135,12 +135,12 @@ namespace WELSAREX.Web.SelfHosted.Services
 
             return computerInfo;
         }
-        private string ApplicationVersionFull(System.Reflection.Assembly obj)
+        private string ApplicationVersionFull(System.Reflection.Assembly assembly)
         {
             return string.Format("{0}.{1}.{2}",
-                obj.GetName().Version.Major,
-                obj.GetName().Version.Minor,
-                obj.GetName().Version.Build
+                assembly.GetName().Version.Major,
+                assembly.GetName().Version.Minor,
+                assembly.GetName().Version.Build
             );
         }
     }
