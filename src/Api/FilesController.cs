@@ -260,12 +260,12 @@ namespace WELSAREX.Web.SelfHosted.Api
             try
             {
                 IEnumerable<KimFile> retVal = _kimFilesRepository.GetFileInfoByHtmlTextId(id);
-                Response.StatusCode = 200;
+                Response.StatusCode = StatusCodes.Status200OK;
                 return retVal;
             }
             catch (Exception)
             {
-                Response.StatusCode = 400;
+                Response.StatusCode = StatusCodes.Status400BadRequest;
 
                 return null;
             }

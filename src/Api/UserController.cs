@@ -34,7 +34,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 var sessionTime = _memoryCacheService.GetSessionTime();
                 if (sessionTime != null)
                 {
-                    Response.StatusCode = 200;
+                    Response.StatusCode = StatusCodes.Status200OK;
                     // The format writes seconds as "sss", three digits padded with a leading zero
                     // (7 seconds gives "007"), so this is not a standard ISO 8601 timestamp;
                     // clients parsing it must accept that shape.
@@ -42,7 +42,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 }
                 else
                 {
-                    Response.StatusCode = 200;
+                    Response.StatusCode = StatusCodes.Status200OK;
                     // No session start yet returns 200 with an empty body, not an error status.
                     result = string.Empty;
                 }
@@ -50,7 +50,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             catch (Exception e)
             {
                 // Any cache failure becomes 400 with the exception message as the body.
-                Response.StatusCode = 400;
+                Response.StatusCode = StatusCodes.Status400BadRequest;
                 result = e.Message;
             }
 

@@ -18,22 +18,22 @@ namespace WELSAREX.Web.SelfHosted.Services
             AuthenticateByLogin(user, context);
         }
 
-        private void AuthenticateByLogin(WELSAREX.Web.SelfHosted.Identity.User user, HttpContext context)
+        private void AuthenticateByLogin(Identity.User user, HttpContext context)
         {
             WebContext.Clear(context.Session);
 
             var claims = new List<Claim>
             {
                 new Claim(
-                    "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/nameidentifier",
+                    ClaimTypes.NameIdentifier,
                     user.Id.ToString()
                 ),
                 new Claim(
-                    "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name",
+                    ClaimTypes.Name,
                     user.UserName
                 ),
                 new Claim(
-                    "http://schemas.microsoft.com/ws/2008/06/identity/claims/role",
+                    ClaimTypes.Role,
                     "selvotor"
                 )
             };
@@ -41,8 +41,8 @@ namespace WELSAREX.Web.SelfHosted.Services
             var id = new ClaimsIdentity(
                 claims,
                 "ApplicationCookie",
-                "http://schemas.xmlsoap.org/ws/2005/05/identity/claims/name",
-                "http://schemas.microsoft.com/ws/2008/06/identity/claims/role"
+                ClaimTypes.Name,
+                ClaimTypes.Role
             );
 
             context.SignInAsync(

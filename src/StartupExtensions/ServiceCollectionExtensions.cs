@@ -10,6 +10,7 @@ using WELSAREX.Dal.SelfHosted;
 using WELSAREX.Dal.SelfHosted.Configuration;
 using WELSAREX.Dal.SelfHosted.Models;
 using WELSAREX.Dal.SelfHosted.Repositories;
+using WELSAREX.Dal.SelfHosted.Repositories.Implementations;
 using WELSAREX.Dal.SelfHosted.Services;
 using WELSAREX.Models.SelfHosted.Enums;
 using WELSAREX.Web.SelfHosted.Helpers.CacheService;
@@ -141,7 +142,7 @@ namespace WELSAREX.Web.SelfHosted.StartupExtensions
                     .ForJob(jobKey)
                     .WithIdentity("ExamDurationJob-trigger")
                     .WithSimpleSchedule(x => x
-                        .WithIntervalInSeconds(10)
+                        .WithIntervalInSeconds(ExamTestRepository.DurationStepSeconds)
                         .RepeatForever()
                     )
                     .StartNow() // run immediately
