@@ -125,7 +125,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 Title = windowsTitle,
                 DefaultPath = file.Name,
                 ButtonLabel = "Сохранить",
-                Properties = new[] { SaveDialogProperty.ShowOverwriteConfirmation }
+                Properties = new[] { SaveDialogProperty.showOverwriteConfirmation }
             });
             ResourceHelper.UseWindowHelper(windowsTitle);
             var sendTo = await savePath;
@@ -152,7 +152,7 @@ namespace WELSAREX.Web.SelfHosted.Api
             {
                 Title = windowsTitle,
                 ButtonLabel = "Сохранить",
-                Properties = new[] { OpenDialogProperty.OpenDirectory }
+                Properties = new[] { OpenDialogProperty.openDirectory }
             });
             ResourceHelper.UseWindowHelper(windowsTitle);
             var result = await savePath;

@@ -3,5 +3,5 @@ namespace ElectronSharp.API.Entities;
 
 public enum OpenDialogProperty
 {
-    OpenDirectory
+    openDirectory
 }

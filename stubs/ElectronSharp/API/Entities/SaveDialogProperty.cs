@@ -1,8 +1,7 @@
-// Stand-in for the Electron shell's .NET API (not served by any registry). Callers spell the member both ways.
+// Stand-in for the Electron shell's .NET API (not served by any registry).
 namespace ElectronSharp.API.Entities;
 
 public enum SaveDialogProperty
 {
-    showOverwriteConfirmation,
-    ShowOverwriteConfirmation = showOverwriteConfirmation
+    showOverwriteConfirmation
 }
