@@ -34,8 +34,6 @@ namespace WELSAREX.Web.SelfHosted.Api
         [Route("api/Account/ExternalLogin", Name = "ExternalLogin")]
         public IActionResult GetExternalLogin(string code, string provider, string error = null)
         {
-            var redirectUri = string.Empty;
-
             if (error != null)
             {
                 return BadRequest(Uri.EscapeDataString(error));
@@ -87,26 +85,24 @@ namespace WELSAREX.Web.SelfHosted.Api
         {
             var manager = IdentityUserManager.Create();
             var user = manager.FindByNameAsync(loginModel.UserName).Result;
-            var er = new System.Collections.Generic.Dictionary<string, string>();
+            var errors = new Dictionary<string, string>();
             Action<string, string> addError = (string error, string errorDescription) =>
             {
-                er.Add("error", error);
-                er.Add("error_description", errorDescription);
+                errors.Add("error", error);
+                errors.Add("error_description", errorDescription);
             };
 
 
             if (user == null)
             {
                 addError("invalid_grant", "The username or password is incorrect.");
-                return BadRequest(er);
+                return BadRequest(errors);
             }
-
-            var roles = await manager.GetRolesAsync(user);
 
             if (manager.IsLockedOutAsync(user).Result)
             {
                 addError("invalid_grant", "User is lockedout.");
-                return BadRequest(er);
+                return BadRequest(errors);
             }
 
             if (!manager.CheckPasswordAsync(user, loginModel.Password.ToLower()).Result)
@@ -115,11 +111,11 @@ namespace WELSAREX.Web.SelfHosted.Api
                 if (manager.IsLockedOutAsync(user).Result)
                 {
                     addError("invalid_grant", "User is lockedout.");
-                    return BadRequest(er);
+                    return BadRequest(errors);
                 }
               
                 addError("invalid_grant", "The username or password is incorrect.");
-                return BadRequest(er);
+                return BadRequest(errors);
             }
 
             //емаил не нужен для аутентификации если входит специалист. 
@@ -129,7 +125,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 if (!manager.IsInRoleAsync(user, "techspec").Result)
                 {
                     addError("invalid_grant", "The username or password is incorrect.");
-                    return BadRequest(er);
+                    return BadRequest(errors);
                 }
 
                 // хак для дальнейшего испрользования аккаунта в качестве технического с последующим выводом аккаунта УЧ из подготовленных экзаменов
@@ -138,13 +134,13 @@ namespace WELSAREX.Web.SelfHosted.Api
                 if (specialistCheckResult.Code != null)
                 {
                     addError(specialistCheckResult.Code, specialistCheckResult.Name);
-                    return BadRequest(er);
+                    return BadRequest(errors);
                 }
             }
             else if (!user.EmailConfirmed)
             {
                 addError("email_not_confirmed", "User email not confirmed.");
-                return BadRequest(er);
+                return BadRequest(errors);
             }
 
             if (manager.IsInRoleAsync(user, "participants").Result)
@@ -153,7 +149,7 @@ namespace WELSAREX.Web.SelfHosted.Api
                 if (isActive)
                 {
                     addError("User already logged in", null);
-                    return BadRequest(er);
+                    return BadRequest(errors);
                 }
             }
 

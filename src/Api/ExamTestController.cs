@@ -48,16 +48,16 @@ namespace WELSAREX.Web.SelfHosted.Api
         public ActionResult<int> GetSubjecttestByParticipantTest()
         {
             var claimsIdentity = (ClaimsIdentity)User.Identity;
-            if (!int.TryParse(claimsIdentity.FindFirst("ParticipantTestId")?.Value, out var participanttestid))
+            if (!int.TryParse(claimsIdentity.FindFirst("ParticipantTestId")?.Value, out var participantTestId))
             {
                 return BadRequest("Participant not found");
             }
-            var subject_test = _examTestRepository.GetSubjecttestByParticipantTest(participanttestid);
-            if (!subject_test.HasValue)
+            var subjectTestId = _examTestRepository.GetSubjecttestByParticipantTest(participantTestId);
+            if (!subjectTestId.HasValue)
             {
                 return BadRequest("Subjecttest not found");
             }
-            return subject_test.Value;
+            return subjectTestId.Value;
         }
         /// <summary>
         /// Получить описание экзаменационного теста
@@ -332,29 +332,29 @@ namespace WELSAREX.Web.SelfHosted.Api
                 return new BlankNumberResultViewModel();
             }
 
-            var re = true;
-            if (model.BlankNumber.Length != 13 || !long.TryParse(model.BlankNumber, System.Globalization.NumberStyles.None, null, out var x))
+            var isValidNumber = true;
+            if (model.BlankNumber.Length != 13 || !long.TryParse(model.BlankNumber, System.Globalization.NumberStyles.None, null, out _))
             {
-                re = false;
+                isValidNumber = false;
             }
 
-            if (re)
+            if (isValidNumber)
             {
                 var digits = model.BlankNumber.Select(x => int.Parse(x.ToString())).ToArray();
                 var weights = new[] {1, 3};
                 var controlSum =
                     digits.Take(12).Select((c, ci) => c * weights[ci % 2 == 0 ? 0 : 1])
                         .Sum() % 10;
-                re = digits.Last() == (10 - controlSum) % 10;
+                isValidNumber = digits.Last() == (10 - controlSum) % 10;
             }
 
-            if (re)
+            if (isValidNumber)
             {
                 var digits = model.BlankNumber.Select(x => int.Parse(x.ToString())).ToArray();
-                re = digits[2] == 8;
+                isValidNumber = digits[2] == 8;
             }
 
-            if (!re)
+            if (!isValidNumber)
             {
                 return new BlankNumberResultViewModel
                 {

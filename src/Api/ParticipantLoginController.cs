@@ -399,7 +399,7 @@ namespace WELSAREX.Web.SelfHosted.Api
 
         [Route("findauditoryandplace")]
         [HttpPost]
-        public AuditoriumAndPlaceValidateResult ValidateDocument([FromBody]AuditoriumAndPlaceViewModel value)
+        public AuditoriumAndPlaceValidateResult ValidateAuditoriumAndPlace([FromBody]AuditoriumAndPlaceViewModel value)
         {
             AuditoriumAndPlaceValidateResult result = AuditoriumAndPlaceValidateResult.AllFound;
 
